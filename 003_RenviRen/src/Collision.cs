@@ -8,12 +8,6 @@ using Common.Debug;
 
 namespace RenviRen
 {
-	#region Event Delegates
-	public delegate void OnTrackOccupy(Track sender, EventArgs e);
-	public delegate void OnTrackDeoccupy(Track sender, EventArgs e);
-	public delegate void OnTrackDeRoute(Track sender, EventArgs e);
-	public delegate void OnTrackRoute(Track sender, EventArgs e);
-	#endregion
 	public class Collision
 	{
         private List<CollisionItem> trainBoundaries;
@@ -68,7 +62,7 @@ namespace RenviRen
 						{
 							if (other.CurrentDirection == Vehicles.Direction.Right)
 							{
-								front = other.Distance;
+								front = (float)other.Distance;
 							}
 							else
 							{

@@ -7,20 +7,6 @@ using RenviRen.Vehicles;
 
 namespace RenviRen
 {
-	public delegate void OnSectionDirectionLeftChange(object sender, System.EventArgs e);
-
-	public delegate void OnSectionDirectionRightChange(object sender, System.EventArgs e);
-
-	public delegate void OnSectionOccupy(object sender, System.EventArgs e);
-
-	public delegate void OnSectionDeoccupy(object sender, System.EventArgs e);
-
-	public delegate void OnSectionDirectionChange(object sender, System.EventArgs e);
-
-	public delegate void OnMasterButtonChange(object sender, System.EventArgs e);
-
-	public delegate void OnMasterSound(object sender, System.EventArgs e);
-
 	/// <summary>
 	/// A block section between two boundary tracks (Left, Right) that owns a chain of interior
 	/// tracks and tracks the permitted running direction, its lights and its lock state.

@@ -275,7 +275,7 @@ namespace RenviRen
                         // A section counts as agreeing when it has no set direction or is set the
                         // same way this signal faces; one section set the other way stops the scan
                         // and gives Normal.
-                        if (t.direction == Direction.Unable || t.direction == this.SignalDirection)
+                        if (t.direction == Direction.Neutral || t.direction == this.SignalDirection)
                         { }
                         else { all = false; break; }
                         if (t.Occupied) { occ = true; break; }

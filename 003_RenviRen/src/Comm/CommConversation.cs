@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using RenviRen.Vehicles;
 using RenviRen.Simulation;
-using RenviRen.Simulation.Communication;
 using Common.Helpers;
 using Common;
-using RenviRen.Simulation.Timetables;
 
 namespace RenviRen.Comm
 {

@@ -6,6 +6,20 @@ using RenviRen.Comm;
 namespace RenviRen.GamePlay
 {
     /// <summary>
+    /// Handlers receive the work item that changed.
+    /// </summary>
+    public delegate void EngineeringWorksUpdated(EngineeringWorkItem item);
+    public delegate void EngineeringWorksCompleted(EngineeringWorkItem item);
+    public delegate void EngineeringWorksStarted(EngineeringWorkItem item);
+
+    public delegate void EngineeringStarted(EngineeringWorkItem item);
+    public delegate void EngineeringCompleted(EngineeringWorkItem item);
+    /// <summary>
+    /// Unspecified is the last value, so the default value is CatenaryEarthing, not Unspecified.
+    /// </summary>
+    public enum EngineeringWorkType : int { CatenaryEarthing, Unspecified }
+
+    /// <summary>
     /// A single works on one track. It holds the works' times and state flags and runs the radio
     /// conversations that start and end it.
     /// </summary>

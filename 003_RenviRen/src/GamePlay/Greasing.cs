@@ -9,6 +9,11 @@ using Common.Debug;
 namespace RenviRen.GamePlay
 {
     /// <summary>
+    /// Passes the greasing item itself as sender.
+    /// </summary>
+    public delegate void GreasingUpdated(Greasing sender);
+
+    /// <summary>
     /// Holds the greasing tours loaded from XML and drives them on the simulation clock: scheduling
     /// a weekday start, walking between points and radioing the signaller to throw each one.
     /// </summary>

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Text;
-using Transitions;
 using RenviRen.Simulation;
 using Common.Debug;
 using RenviRen.UI.Buttons;

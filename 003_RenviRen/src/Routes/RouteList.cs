@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using RenviRen.Simulation.Interlocking;
+using static RenviRen.Simulation.Interlocking;
 using RenviRen.UI.Buttons;
 using RenviRen.Simulation;
 
@@ -124,7 +124,7 @@ namespace RenviRen.Routes
                         // The end section is stored on the route as a side effect even if the
                         // route is then refused.
                         route.AutomaticBlockSection = endTrack.sectionLeft;
-                        if ((endTrack.sectionLeft.DirectionFlag == Direction.Left) || (endTrack.sectionLeft.DirectionFlag == Direction.None))
+                        if ((endTrack.sectionLeft.DirectionFlag == Direction.Left) || (endTrack.sectionLeft.DirectionFlag == Direction.Neutral))
                         {
                             // OR with false keeps any problem already found earlier.
                             result.autoblocksectionProblem |= false;
@@ -135,7 +135,7 @@ namespace RenviRen.Routes
                         }
                         // For a master section the shown direction must not point back at the
                         // route.
-                        if (endTrack.sectionLeft.SectionType == RenviRen.Simulation.Section.Type.Master)
+                        if (endTrack.sectionLeft.SectionType == RenviRen.Section.Type.Master)
                         {
                             if (endTrack.sectionLeft.VisualDirection == Direction.Right)
                             {
@@ -153,7 +153,7 @@ namespace RenviRen.Routes
                     if (endTrack.sectionRight != null)
                     {
                         route.AutomaticBlockSection = endTrack.sectionRight;
-                        if ((route.AutomaticBlockSection.DirectionFlag == Direction.Right) || (endTrack.sectionRight.DirectionFlag == Vehicles.Direction.None))
+                        if ((route.AutomaticBlockSection.DirectionFlag == Direction.Right) || (endTrack.sectionRight.DirectionFlag == Direction.Neutral))
                         {
                             result.autoblocksectionProblem |= false;
                         }
@@ -161,7 +161,7 @@ namespace RenviRen.Routes
                         {
                             result.autoblocksectionProblem = true;
                         }
-                        if (endTrack.sectionRight.SectionType == RenviRen.Simulation.Section.Type.Master)
+                        if (endTrack.sectionRight.SectionType == RenviRen.Section.Type.Master)
                         {
                             if (endTrack.sectionRight.VisualDirection == Direction.Left)
                             {
@@ -178,7 +178,7 @@ namespace RenviRen.Routes
                 if (endTrack.Section(route.StartSignal.SignalDirection == Direction.Left ? RenviRen.Vehicles.Direction.Left : RenviRen.Vehicles.Direction.Right) != null)
                 {
                     Section s = endTrack.Section(route.StartSignal.SignalDirection == Direction.Left ? RenviRen.Vehicles.Direction.Left : RenviRen.Vehicles.Direction.Right);
-                    if (s.SectionType == RenviRen.Simulation.Section.Type.Passive)
+                    if (s.SectionType == RenviRen.Section.Type.Passive)
                     {
                         // A passive section whose far end is wrong-line clears the block problem,
                         // overriding the direction checks above.
@@ -197,7 +197,7 @@ namespace RenviRen.Routes
                 {
                     // oppositeMovement stays false for a route with no tracks; the loop stops at
                     // the first track set for the other way.
-                    if ((item.AsTrack.direction == route.StartSignal.SignalDirection) || (item.AsTrack.direction == Direction.None))
+                    if ((item.AsTrack.direction == route.StartSignal.SignalDirection) || (item.AsTrack.direction == Direction.Neutral))
                     {
                         result.oppositeMovement = false;
                     }

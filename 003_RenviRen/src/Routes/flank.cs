@@ -5,7 +5,7 @@ using System.Text;
 namespace RenviRen.Routes {
 
     public class Flank {
-        private RenviRen.Simulation.Track trigger;
+        private RenviRen.Track trigger;
 
         private List<FlankItem> protections;
 
@@ -18,10 +18,10 @@ namespace RenviRen.Routes {
             set { protections[index] = value; }
         }
 
-        public RenviRen.Simulation.Switch[] Switches {
+        public RenviRen.Switch[] Switches {
             get {
-                RenviRen.Simulation.Switch[] switchArray =
-                    new RenviRen.Simulation.Switch[protections.Count];
+                RenviRen.Switch[] switchArray =
+                    new RenviRen.Switch[protections.Count];
                 for (int index = 0; index < protections.Count; index++) {
                     switchArray[index] = protections[index].Item;
                 }
@@ -43,7 +43,7 @@ namespace RenviRen.Routes {
             }
         }
 
-        public RenviRen.Simulation.Track Trigger {
+        public RenviRen.Track Trigger {
             get { return trigger; }
             set { trigger = value; }
         }
@@ -82,7 +82,7 @@ namespace RenviRen.Routes {
         /// Adding a switch that is already present updates its state and wish flag, so each switch
         /// appears at most once.
         /// </summary>
-        public void AddSwitch(Simulation.Switch switchItem, Simulation.Switch.State requiredState, bool isWish) {
+        public void AddSwitch(Switch switchItem, Switch.State requiredState, bool isWish) {
             bool found = false;
             foreach (FlankItem protection in protections) {
                 if (protection.Item == switchItem) {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Transitions;
-using Common.Wrappers;
 using Common.Debug;
 using Common.Wrappers;
 using RenviRen.Routes;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using RenviRen.Signalling;
 using System.ComponentModel;
 
 namespace RenviRen.Simulation

@@ -708,34 +708,34 @@ namespace RenviRen.Simulation {
 
         private void section_onSectionDirectionLeftChange(object sender, EventArgs e) {
             Section s = sender as Section;
-            if (s.SymmetryType != Section.Symmetry.Symmetric) {
+            if (s.SymmetryType != Section.Symmetry.Symmetrical) {
                 object[] o_l = { "SectionLight", s.LeftLight.ToString() };
                 DrawWithErase(o_l, s.LeftLightLocation, sectionLightTree);
             } else {
-                object[] o_r = { "SectionLight", s.LeftLight == Section.Direction.Left ? "Red" : "Off" };
+                object[] o_r = { "SectionLight", s.LeftLight == Section.SectionLightState.On ? "Red" : "Off" };
                 DrawWithErase(o_r, s.RightLightLocation, sectionLightTree);
             }
         }
         private void section_onSectionDirectionRightChange(object sender, EventArgs e) {
             Section s = sender as Section;
-            if (s.SymmetryType != Section.Symmetry.Symmetric) {
+            if (s.SymmetryType != Section.Symmetry.Symmetrical) {
                 object[] o_r = { "SectionLight", s.RightLight.ToString() };
                 DrawWithErase(o_r, s.RightLightLocation, sectionLightTree);
             } else {
-                object[] o_l = { "SectionLight", s.RightLight == Section.Direction.Left ? "Red" : "Off" };
+                object[] o_l = { "SectionLight", s.RightLight == Section.SectionLightState.On ? "Red" : "Off" };
                 DrawWithErase(o_l, s.LeftLightLocation, sectionLightTree);
             }
         }
         private void section_onSectionDeoccupy(object sender, EventArgs e) {
             Section s = sender as Section;
 
-            object[] o = { "Track", Track.DisplayState.Default.ToString() };
+            object[] o = { "Track", Track.State.Default.ToString() };
             DrawWithErase(o, s.TrackLightLocation, trackTree);
         }
         private void section_onSectionOccupy(object sender, EventArgs e) {
             Section s = sender as Section;
 
-            object[] o = { "Track", Track.DisplayState.Occupied.ToString() };
+            object[] o = { "Track", Track.State.Occupied.ToString() };
             DrawWithErase(o, s.TrackLightLocation, trackTree);
         }
         private void section_onMasterButtonChange(object sender, EventArgs e) {
@@ -2479,7 +2479,7 @@ namespace RenviRen.Simulation {
             List<string> candidates = new List<string>();
             foreach (Track item in tracks) {
                 if (!item.IsBlockSection)
-                    if (item.TrackType == Track.Type.Normal)
+                    if (item.TrackType == Track.Type.Boundary)
                         if (item.sectionLeft == null) {
                             if (item.sectionRight == null) {
                                 candidates.Add(item.FriendlyName);
@@ -3526,7 +3526,7 @@ namespace RenviRen.Simulation {
                 // Same exclusive bound: the last track is never chosen. After 100 non-Normal picks
                 // this gives up and returns null.
                 Track t = tracks[rand.Next(0, tracks.Count - 1)];
-                if (t.TrackType == Track.Type.Normal) {
+                if (t.TrackType == Track.Type.Boundary) {
                     foundTrack = t;
                 }
                 errors++;
@@ -3561,7 +3561,7 @@ namespace RenviRen.Simulation {
             if (Site.IsBlockSection) {
                 translated = Site.BlockSection.ShortDescription;
             } else {
-                if (Site.TrackType == Track.Type.Normal) {
+                if (Site.TrackType == Track.Type.Boundary) {
                     if (Site.LeftSignal != null) {
                         translated = Site.LeftSignal.Description;
                     } else if (Site.RightSignal != null) {
@@ -3622,7 +3622,7 @@ namespace RenviRen.Simulation {
                 c = (Consist)idc.Value;
                 // A candidate is at a standstill with no emergency brake, has its last track of
                 // Normal type and is leaving towards the named neighbour.
-                if (c.Speed == 0 && !c.EmergencyBrakeTriggered && c.On.Last.TrackType == Track.Type.Normal && c.ExitFullName == neighbour) {
+                if (c.Speed == 0 && !c.EmergencyBrakeTriggered && c.On.Last.TrackType == Track.Type.Boundary && c.ExitFullName == neighbour) {
                     candidates.Add(c);
                 }
             }

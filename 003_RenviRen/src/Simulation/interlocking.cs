@@ -372,22 +372,22 @@ namespace RenviRen.Simulation {
 
                         if (item.AsTrack.sectionLeft != null) {
 
-                            if ((item.AsTrack.sectionLeft.SymmetryType == Simulation.Section.Symmetry.AsymmetricalLeft) && (SigDirection == RenviRen.Direction.Left) &&
+                            if ((item.AsTrack.sectionLeft.SymmetryType == Section.Symmetry.AsymmetricalLeft) && (SigDirection == RenviRen.Direction.Left) &&
                                 item.AsTrack.sectionLeft.IsSectionOccupied) {
                                 ok = false;
                             }
-                            if ((item.AsTrack.sectionLeft.SymmetryType == Simulation.Section.Symmetry.AsymmetricalRight) && (SigDirection == RenviRen.Direction.Right) &&
+                            if ((item.AsTrack.sectionLeft.SymmetryType == Section.Symmetry.AsymmetricalRight) && (SigDirection == RenviRen.Direction.Right) &&
                                 item.AsTrack.sectionLeft.IsSectionOccupied) {
                                 ok = false;
                             }
                         }
                         if (item.AsTrack.sectionRight != null) {
 
-                            if ((item.AsTrack.sectionRight.SymmetryType == Simulation.Section.Symmetry.AsymmetricalLeft) && (SigDirection == RenviRen.Direction.Left) &&
+                            if ((item.AsTrack.sectionRight.SymmetryType == Section.Symmetry.AsymmetricalLeft) && (SigDirection == RenviRen.Direction.Left) &&
                                 item.AsTrack.sectionRight.IsSectionOccupied) {
                                 ok = false;
                             }
-                            if ((item.AsTrack.sectionRight.SymmetryType == Simulation.Section.Symmetry.AsymmetricalRight) && (SigDirection == RenviRen.Direction.Right) &&
+                            if ((item.AsTrack.sectionRight.SymmetryType == Section.Symmetry.AsymmetricalRight) && (SigDirection == RenviRen.Direction.Right) &&
                                 item.AsTrack.sectionRight.IsSectionOccupied) {
                                 ok = false;
                             }
@@ -576,7 +576,7 @@ namespace RenviRen.Simulation {
                         // In dark territory the listed button types also require a turned-down
                         // activated start signal.
                         if (endbutton.DarkTerritory) {
-                            if (((endbutton.ButtonType == EndButton.Type.Black) || (endbutton.ButtonType == EndButton.Type.BlackDown) || (endbutton.ButtonType == EndButton.Type.BlackUp) || (endbutton.ButtonType == EndButton.Type.White) || (endbutton.ButtonType == EndButton.Type.BlueDown) || (endbutton.ButtonType == EndButton.Type.BlueUp))) {
+                            if (((endbutton.ButtonType == EndButton.Type.Black) || (endbutton.ButtonType == EndButton.Type.BlackDown) || (endbutton.ButtonType == EndButton.Type.BlackUp) || (endbutton.ButtonType == EndButton.Type.BlueDown) || (endbutton.ButtonType == EndButton.Type.BlueUp))) {
                                 if (r.StartSignal.SignalAspect != Signal.VisualAspect.TurnedDownActivated) {
                                     blueFail = true;
                                 }

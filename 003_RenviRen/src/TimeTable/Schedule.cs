@@ -20,7 +20,6 @@ using RenviRen.Comm;
 using RenviRen.Simulation;
 using RenviRen.Vehicles;
 
-using RenviRen.TimeTable.Forms;
 
 namespace RenviRen.TimeTable
 {
@@ -444,7 +443,7 @@ namespace RenviRen.TimeTable
         private void conversation_OnResultUniqueDirection(CommConversation.CommResult result, string ID)
         {
             TimeTableItem actualOne = (TimeTableItem)dirChangeConversations[ID];
-         if (result == CommConversation.CommResult.Accept)
+         if (result == CommConversation.CommResult.Allow)
             {   
                 actualOne.DirChangeRequested = false;
                 actualOne.SpawnAttempts = 0;
@@ -527,7 +526,7 @@ namespace RenviRen.TimeTable
                 oldOne.CouldNotSpawn = true;
             }
 
-            if (result == CommConversation.CommResult.Accept)
+            if (result == CommConversation.CommResult.Allow)
             {
                 bool canSpawn = false;
                 object[] odArr = (object[])spawnAttemptAlternatives[ID];
@@ -1538,7 +1537,7 @@ namespace RenviRen.TimeTable
 
                             if (ok != null)
                             {
-                                if (ok.CallInForTrains != Direction.Neutral)
+                                if (ok.CallInForTrains != Section.CallForTrains.Never)
                                 {
                                     CallDispatcherAboutSpawnedTrain(spawnTrack, newC, item);
                                 }

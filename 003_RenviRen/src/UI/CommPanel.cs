@@ -5,9 +5,7 @@ using System.Drawing.Text;
 using System.Windows.Forms;
 using Common.Helpers;
 using RenviRen.Comm;
-using RenviRen.Resources.Instruments;
 using RenviRen.Simulation;
-using RenviRen.Track;
 
 namespace RenviRen.UI
 {

@@ -743,7 +743,7 @@ namespace RenviRen.UI
     // The section taken is the one on the spawn-direction side of the alternative track, and its
     // flag is set to the opposite of the spawn direction. For example, spawn direction Right flags
     // the right-hand section Left.
-    Section originalSection = alternative.Section(firstTrack);
+    Section originalSection = alternative.Section(firstTrack == Direction.Right ? Vehicles.Direction.Right : Vehicles.Direction.Left);
     Direction directionOfOriginalSection = Direction.Left;
     if (alternative.SpawnDirection == Direction.Left)
     {

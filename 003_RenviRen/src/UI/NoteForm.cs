@@ -4,8 +4,6 @@ using System.Windows.Forms;
 
 using RenviRen.Simulation;
 using RenviRen.TimeTable;
-using RenviRen.Train;
-using RenviRen.Logic;
 
 namespace RenviRen.UI
 {

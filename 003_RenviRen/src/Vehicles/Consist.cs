@@ -1403,7 +1403,7 @@ namespace RenviRen.Vehicles
                             // clearances at both ends. For example, 300 − 20 − 30 = 250 m.
                             int totalPlatformLength = plotTrack.Length - leftDistance - rightDistance;
 
-                            if (plotTrack.Platform.PreferredStop == PreferredPlatformStop.Center)
+                            if (plotTrack.Platform.PreferredStop == PreferredPlatformStop.Middle)
                             {
                                 if (CurrentDirection == Direction.Right)
                                 {
@@ -1479,7 +1479,7 @@ namespace RenviRen.Vehicles
                     if (ds.obj is MovementMarker)
                     {
                         MovementMarker mk = (MovementMarker)ds.obj;
-                        if (mk.reason == MovementMarkerReason.EndOfTrack)
+                        if (mk.reason == MovementMarkerReason.Reversal)
                         {
                             // Reversal happens only at a standstill within 0.1 m of the
                             // end-of-track marker. The marker is removed so the train does not

@@ -1,9 +1,3 @@
-using OpenBve;
-using OpenBve.Input;
-using OpenBveApi.Runtime;
-using RenviRen.MapObjects;
-using RenviRen.Objects;
-using RenviRen.UI.Buttons;
 
 namespace RenviRen.Vehicles {
 	/// <summary>Indicates the driver's current active tasks.</summary>
@@ -27,7 +21,9 @@ namespace RenviRen.Vehicles {
         /// <summary>Player driver has completed an emergency stop, but must reset brakes.</summary>
         StoppedAfterEmergency,
         /// <summary>Player driver has activated a telephone object.</summary>
-        AtTelephone
+        AtTelephone,
+        /// <summary>Player driver is standing still.</summary>
+        Stopped
 	}
 
     /// <summary>Used to determine whether a driver should brake for something ahead of them.</summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Trigger = Common.Trigger.SimTrigger;
 using Common.Helpers;
 using System.Drawing;
 using RenviRen.Simulation;
@@ -207,7 +206,7 @@ namespace RenviRen.UI.Buttons {
         /// </summary>
         private void track_OnOccupy(object sender, EventArgs e) {
             if (this.StateInternal == InternalState.NormalState) {
-                if (Direction == Direction.Both || Direction == (sender as Track).BlockSection.DirectionFlag) {
+                if (Direction == Direction.Neutral || Direction == (sender as Track).BlockSection.DirectionFlag) {
                     announcements.Enqueue(new Announcement());
                     if (this.StateInternal == InternalState.NormalState) StateInternal = InternalState.AnnouncingState;
                 }

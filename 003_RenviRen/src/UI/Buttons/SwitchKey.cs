@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Runtime.Serialization;
 using System.Drawing;
-using Core;
 using Common.Helpers;
 using System.Resources;
 using System.IO;

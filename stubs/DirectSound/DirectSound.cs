@@ -1,0 +1,207 @@
+// Stand-in for Microsoft.DirectX.DirectSound (Managed DirectX sound, a device API that does not
+// exist off Windows). Only the members SoundManager and EditSettings call. It plays no audio:
+// buffers read their WAV file's header for Format, Play/Stop/Status and Volume/Pan keep state,
+// and one device is enumerated.
+using System;
+using System.IO;
+
+namespace Microsoft.DirectX.DirectSound
+{
+    public enum CooperativeLevel { Normal = 1, Priority = 2, WritePrimary = 3 }
+
+    public enum BufferPlayFlags { Default = 0, Looping = 1 }
+
+    public class Device : IDisposable
+    {
+        public Guid DeviceGuid { get; private set; }
+
+        public Device() : this(DevicesCollection.DefaultDevice) { }
+
+        public Device(Guid guidDev)
+        {
+            if (guidDev != DevicesCollection.DefaultDevice)
+                throw new ArgumentException("No such sound device: " + guidDev);
+            DeviceGuid = guidDev;
+        }
+
+        public CooperativeLevel Level { get; private set; }
+
+        public void SetCooperativeLevel(IntPtr owner, CooperativeLevel level)
+        {
+            Level = level;
+        }
+
+        public void Dispose() { }
+    }
+
+    public class BufferDescription
+    {
+        public bool ControlPan { get; set; }
+        public bool ControlVolume { get; set; }
+        public bool ControlFrequency { get; set; }
+        public bool ControlEffects { get; set; }
+        public bool GlobalFocus { get; set; }
+    }
+
+    public struct BufferStatus
+    {
+        public bool Playing;
+        public bool Looping;
+    }
+
+    public struct WaveFormat
+    {
+        public short Channels;
+        public int SamplesPerSecond;
+        public short BitsPerSample;
+        public int AverageBytesPerSecond;
+    }
+
+    public class Buffer : IDisposable
+    {
+        int volume;
+        int pan;
+        bool playing;
+        bool looping;
+        DateTime started;
+        protected double seconds;
+
+        public WaveFormat Format { get; protected set; }
+        public bool Disposed { get; private set; }
+
+        /// <summary>Attenuation in hundredths of a decibel, -10000 (silent) to 0 (full).</summary>
+        public int Volume
+        {
+            get { return volume; }
+            set
+            {
+                if (value < -10000 || value > 0)
+                    throw new ArgumentOutOfRangeException("value");
+                volume = value;
+            }
+        }
+
+        public int Pan
+        {
+            get { return pan; }
+            set
+            {
+                if (value < -10000 || value > 10000)
+                    throw new ArgumentOutOfRangeException("value");
+                pan = value;
+            }
+        }
+
+        /// <summary>A one-shot buffer stops by itself once its clip's length has passed.</summary>
+        public BufferStatus Status
+        {
+            get
+            {
+                if (playing && !looping && (DateTime.Now - started).TotalSeconds >= seconds)
+                    playing = false;
+                return new BufferStatus { Playing = playing, Looping = playing && looping };
+            }
+        }
+
+        public void Play(int priority, BufferPlayFlags flags)
+        {
+            if (Disposed)
+                throw new ObjectDisposedException("Buffer");
+            looping = flags == BufferPlayFlags.Looping;
+            started = DateTime.Now;
+            playing = true;
+        }
+
+        public void Stop()
+        {
+            playing = false;
+        }
+
+        public void Dispose()
+        {
+            playing = false;
+            Disposed = true;
+        }
+    }
+
+    public class SecondaryBuffer : Buffer
+    {
+        /// <summary>Reads the RIFF/WAVE header of the file; throws on anything else.</summary>
+        public SecondaryBuffer(string fileName, BufferDescription desc, Device parent)
+        {
+            if (parent == null)
+                throw new ArgumentNullException("parent");
+            using (BinaryReader r = new BinaryReader(File.OpenRead(fileName)))
+            {
+                if (new string(r.ReadChars(4)) != "RIFF")
+                    throw new InvalidDataException("Not a RIFF file: " + fileName);
+                r.ReadInt32();
+                if (new string(r.ReadChars(4)) != "WAVE")
+                    throw new InvalidDataException("Not a WAVE file: " + fileName);
+                WaveFormat format = new WaveFormat();
+                bool haveFormat = false;
+                while (r.BaseStream.Position + 8 <= r.BaseStream.Length)
+                {
+                    string id = new string(r.ReadChars(4));
+                    int size = r.ReadInt32();
+                    long next = r.BaseStream.Position + size + (size & 1);
+                    if (id == "fmt ")
+                    {
+                        r.ReadInt16();
+                        format.Channels = r.ReadInt16();
+                        format.SamplesPerSecond = r.ReadInt32();
+                        format.AverageBytesPerSecond = r.ReadInt32();
+                        r.ReadInt16();
+                        format.BitsPerSample = r.ReadInt16();
+                        haveFormat = true;
+                    }
+                    else if (id == "data" && haveFormat && format.AverageBytesPerSecond > 0)
+                    {
+                        seconds = (double)size / format.AverageBytesPerSecond;
+                    }
+                    r.BaseStream.Position = next;
+                }
+                if (!haveFormat)
+                    throw new InvalidDataException("No format chunk: " + fileName);
+                Format = format;
+            }
+        }
+    }
+
+    public class DeviceInformation
+    {
+        public string Description;
+        public Guid DriverGuid;
+        public string ModuleName;
+    }
+
+    /// <summary>Enumerates the one device there is. Current is null until MoveNext.</summary>
+    public class DevicesCollection
+    {
+        internal static readonly Guid DefaultDevice = new Guid("def00000-9c6d-47ed-aaf1-4dda8f2b5c03");
+        static readonly DeviceInformation[] devices =
+        {
+            new DeviceInformation { Description = "Primary Sound Driver", DriverGuid = DefaultDevice, ModuleName = "" }
+        };
+        int position = -1;
+
+        public int Count { get { return devices.Length; } }
+
+        public object Current
+        {
+            get { return position >= 0 && position < devices.Length ? devices[position] : null; }
+        }
+
+        public bool MoveNext()
+        {
+            if (position < devices.Length)
+                position++;
+            return position < devices.Length;
+        }
+
+        public void Reset()
+        {
+            position = -1;
+        }
+    }
+}
