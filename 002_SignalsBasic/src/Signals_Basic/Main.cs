@@ -13,10 +13,10 @@ using System.Globalization;
 using RenviRen;
 using RenviRen.UI;
 using RenviRen.Simulation;
-using RenviRen.Simulation.Sections;
 using Common.Helpers;
 using Signals_Basic.Forms;
 using Common.Crypto;
+using MajorFeedback;
 
 namespace Signals_Basic
 {

@@ -122,8 +122,8 @@ namespace Signals_Basic.Forms
                         Consist alphaConsist = simulation.consistList.WithID(alpha);
                         Consist betaConsist = simulation.consistList.WithID(beta);
 
-                        // Any side other than "left", in any case, is taken as RIGHT.
-                        simulation.consistList.Couple(alphaConsist, betaConsist, smallerAlphaHalf, sideOfAlpha.ToLower() == "left" ? Direction.LEFT : Direction.RIGHT);
+                        // Any side other than "left", in any case, is taken as Right.
+                        simulation.consistList.Couple(alphaConsist, betaConsist, smallerAlphaHalf, sideOfAlpha.ToLower() == "left" ? Direction.Left : Direction.Right);
                     }
                 }
 
