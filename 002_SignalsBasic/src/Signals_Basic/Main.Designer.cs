@@ -498,6 +498,7 @@ namespace Signals_Basic
             this.catenaryGroupsToolStripMenuItem.BackgroundImage = null;
             this.catenaryGroupsToolStripMenuItem.Name = "catenaryGroupsToolStripMenuItem";
             this.catenaryGroupsToolStripMenuItem.ShortcutKeyDisplayString = null;
+            this.catenaryGroupsToolStripMenuItem.Click += new System.EventHandler(this.catenaryGroupsToolStripMenuItem_Click);
             // 
             // catenarySUPERGroupsToolStripMenuItem
             // 
@@ -507,6 +508,7 @@ namespace Signals_Basic
             this.catenarySUPERGroupsToolStripMenuItem.BackgroundImage = null;
             this.catenarySUPERGroupsToolStripMenuItem.Name = "catenarySUPERGroupsToolStripMenuItem";
             this.catenarySUPERGroupsToolStripMenuItem.ShortcutKeyDisplayString = null;
+            this.catenarySUPERGroupsToolStripMenuItem.Click += new System.EventHandler(this.catenarySUPERGroupsToolStripMenuItem_Click);
             // 
             // consoleToolStripMenuItem
             // 
@@ -664,6 +666,7 @@ namespace Signals_Basic
             this.severeToolStripMenuItem.BackgroundImage = null;
             this.severeToolStripMenuItem.Name = "severeToolStripMenuItem";
             this.severeToolStripMenuItem.ShortcutKeyDisplayString = null;
+            this.severeToolStripMenuItem.Click += new System.EventHandler(this.severeToolStripMenuItem_Click);
             // 
             // warningToolStripMenuItem
             // 
@@ -673,6 +676,7 @@ namespace Signals_Basic
             this.warningToolStripMenuItem.BackgroundImage = null;
             this.warningToolStripMenuItem.Name = "warningToolStripMenuItem";
             this.warningToolStripMenuItem.ShortcutKeyDisplayString = null;
+            this.warningToolStripMenuItem.Click += new System.EventHandler(this.warningToolStripMenuItem_Click);
             // 
             // acceptableToolStripMenuItem
             // 
@@ -682,6 +686,7 @@ namespace Signals_Basic
             this.acceptableToolStripMenuItem.BackgroundImage = null;
             this.acceptableToolStripMenuItem.Name = "acceptableToolStripMenuItem";
             this.acceptableToolStripMenuItem.ShortcutKeyDisplayString = null;
+            this.acceptableToolStripMenuItem.Click += new System.EventHandler(this.acceptableToolStripMenuItem_Click);
             // 
             // helpToolStripMenuItem
             // 
@@ -737,6 +742,7 @@ namespace Signals_Basic
             this.spacer,
             this.salaryLabel});
             this.statusStrip.Name = "statusStrip";
+            this.statusStrip.DoubleClick += new System.EventHandler(this.statusStrip_DoubleClick);
             // 
             // speedLabel
             // 
@@ -775,6 +781,7 @@ namespace Signals_Basic
             // 
             this.blinkTimer.Enabled = true;
             this.blinkTimer.Interval = 800;
+            this.blinkTimer.Tick += new System.EventHandler(this.blinkTimer_Tick);
             // 
             // Main
             // 

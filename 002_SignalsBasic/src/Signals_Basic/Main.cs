@@ -196,6 +196,13 @@ namespace Signals_Basic
 
             sim.KeyValidated = keyValidated;
 
+            // The fast-debug start (-f) attaches a debug console, with the command window it owns.
+            if (fastdebug)
+            {
+                sim.Console = new Common.Debug.DebugConsole();
+                new Commands(sim.Console, sim).Owner = sim.Console;
+            }
+
             sim.loadUpdate += new LoadUpdate(sim_loadUpdate);
             sim.failureScheduled += new FailureScheduled(sim_failureScheduled);
 

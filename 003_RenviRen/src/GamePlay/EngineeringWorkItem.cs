@@ -215,7 +215,7 @@ namespace RenviRen.GamePlay
 
             if (this.Type == EngineeringWorkType.CatenaryEarthing)
             {
-                if (result == RenviRen.Comm.CommConversation.CommResult.Ack)
+                if (result == RenviRen.Comm.CommConversation.CommResult.Allow)
                 {
                     this.Active = true;
                     // Earths the whole catenary group of the site, not just this track.
@@ -250,7 +250,7 @@ namespace RenviRen.GamePlay
             }
             else
             {
-                if (result == RenviRen.Comm.CommConversation.CommResult.Ack)
+                if (result == RenviRen.Comm.CommConversation.CommResult.Allow)
                 {
                     this.Active = true;
                     Site.PossessionGiven = true;

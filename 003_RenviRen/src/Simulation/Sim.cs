@@ -2229,7 +2229,7 @@ namespace RenviRen.Simulation {
         }
         private void InitSounds() {
             try {
-                Guid AudioCardGUID = (Guid)prefs.PropertyValues["SoundDevice"].PropertyValue;
+                Guid AudioCardGUID = new Guid((string)prefs.PropertyValues["SoundDevice"].PropertyValue);
                 soundManager = new SoundManager(panel.Handle, AudioCardGUID);
             } catch {
                 soundManager = new SoundManager(panel.Handle);

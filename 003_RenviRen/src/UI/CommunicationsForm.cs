@@ -634,7 +634,7 @@ namespace RenviRen.UI
   {
    Element element = (Element)sender;
 
-   if (element.State == Element.ElementState.Off)
+   if (element.State == Element.ElementState.Up)
    {
     simulation.soundManager.Play("SwitchKeyNonNeutral");
     if (element.Top != null)
@@ -688,10 +688,10 @@ namespace RenviRen.UI
     {
      simulation.soundManager.Kill("Call");
     }
-    else if (PreviousState == Element.ElementState.Off)
+    else if (PreviousState == Element.ElementState.Up)
     {
      simulation.soundManager.Play("SwitchKeyNeutral");
-     // Returning the key from Off ends any call this key placed and clears OutGoing. The next
+     // Returning the key from Up ends any call this key placed and clears OutGoing. The next
      // throw then starts a fresh outgoing call rather than reusing the finished one.
      if (element.Top.OutGoing != null)
      {
@@ -719,8 +719,8 @@ namespace RenviRen.UI
 
   /// <summary>
   /// Applies the outcome of an outgoing neighbour call. The tag is the neighbour name set when the
-  /// call was placed, and the ALTERNATIVE macro names that neighbour's "_0" spawn track. Proceed
-  /// and Cancel act on that one track; Wait and AllowAlternative act on every track of the
+  /// call was placed, and the ALTERNATIVE macro names that neighbour's "_0" spawn track. Proceed,
+  /// Cancel and Ack act on that one track; Allow and AllowAlternative act on every track of the
   /// neighbour whose description ends in "_0".
   /// </summary>
   void OutGoing_OnResultSenderTag(CommConversation conversation, CommConversation.CommResult result, object tag)
@@ -729,9 +729,15 @@ namespace RenviRen.UI
    // "result" might go to these outcomes:
    //    Proceed:  (Wrong line working) the alternative track's section is set against the spawn direction.
    //    Cancel:  (Wrong line working) this disables the wrong-line working.
-   //    Wait:  spawning on the neighbour's alternative tracks is disabled.
+   //    Allow:  (Cessation of trains) spawning on the neighbour's alternative tracks is disabled.
    //    AllowAlternative:  spawning on the neighbour's alternative tracks is enabled again.
+   //    Ack:  (Direction change) the section beyond the alternative track is turned against the spawn direction.
    //    Any other result leaves things the way they are.
+   if (result == CommConversation.CommResult.Ack)
+   {
+    Track alternative = simulation.TrackByDescription(conversation.macros["ALTERNATIVE"]);
+    alternative.NextSection(alternative.SpawnDirection).DirectionFlag = (alternative.SpawnDirection == Direction.Left) ? Direction.Right : Direction.Left;
+   }
    if (result == CommConversation.CommResult.Proceed)
    {
     Track alternative = simulation.TrackByDescription(conversation.macros["ALTERNATIVE"]);
@@ -763,7 +769,7 @@ namespace RenviRen.UI
     Section originalSection = alternative.NextSection(alternative.SpawnDirection);
     originalSection.DirectionFlag = Direction.Neutral;
    }
-   if (result == CommConversation.CommResult.Wait)
+   if (result == CommConversation.CommResult.Allow)
    {
     List<Track> neighbourTracks = simulation.NeighbourTracks((string)tag);
     foreach (Track element in neighbourTracks)
@@ -796,7 +802,7 @@ namespace RenviRen.UI
   {
    Element element = (Element)sender;
 
-   if ((element.State == Element.ElementState.Down) || (element.State == Element.ElementState.Off))
+   if ((element.State == Element.ElementState.Down) || (element.State == Element.ElementState.Up))
    {
     simulation.soundManager.PlayLoop("Call");
     if (panel.commSystem.Outgoing.Count > 0)
@@ -813,7 +819,7 @@ namespace RenviRen.UI
    {
     // Returning to Neutral from either pressed position stops the Call loop; from any other state
     // only the key click plays.
-    if ((PreviousState == Element.ElementState.Down) || (PreviousState == Element.ElementState.Off))
+    if ((PreviousState == Element.ElementState.Down) || (PreviousState == Element.ElementState.Up))
     {
      simulation.soundManager.Kill("Call");
     }
@@ -828,9 +834,9 @@ namespace RenviRen.UI
   {
    Element element = (Element)sender;
 
-   // Off answers the upper lamp's call and Down the lower lamp's. Each answer decrements Lit,
+   // Up answers the upper lamp's call and Down the lower lamp's. Each answer decrements Lit,
    // while a lamp turning On increments it.
-   if (element.State == Element.ElementState.Off)
+   if (element.State == Element.ElementState.Up)
    {
     simulation.soundManager.Play("SwitchKeyNonNeutral");
     if (element.Top != null)
@@ -857,21 +863,21 @@ namespace RenviRen.UI
    if (element.State == Element.ElementState.Neutral)
    {
     simulation.soundManager.Play("SwitchKeyNeutral");
-    // Returning from Down moves the lower face's conversation on; returning from Off moves the
+    // Returning from Down moves the lower face's conversation on; returning from Up moves the
     // upper face's on.
     if ((PreviousState == Element.ElementState.Down) && (element.Bottom != null))
     {
      element.Bottom.TriggerNext();
     }
-    else if (PreviousState == Element.ElementState.Off)
+    else if (PreviousState == Element.ElementState.Up)
     {
      element.Top.TriggerNext();
     }
     CurrentColor++;
    }
 
-   // Throwing a key discards reply buttons left from the previous conversation and refreshes the
-   // off-screen indicators.
+   // A lamp going off discards reply buttons left from the conversation that ended and refreshes
+   // the off-screen indicators.
    if (element.State == Element.ElementState.Off)
    {
     ClearButtons();
@@ -888,7 +894,7 @@ namespace RenviRen.UI
   {
    Element element = (Element)sender;
 
-   if (element.State == Element.ElementState.Off)
+   if (element.State == Element.ElementState.Up)
    {
     simulation.soundManager.Play("SwitchKeyNonNeutral");
     if (element.Top != null)
@@ -920,7 +926,7 @@ namespace RenviRen.UI
      element.Bottom.TriggerNext();
 
     }
-    else if (PreviousState == Element.ElementState.Off)
+    else if (PreviousState == Element.ElementState.Up)
     {
      element.Top.TriggerNext();
     }
@@ -944,7 +950,7 @@ namespace RenviRen.UI
   {
    Element element = (Element)sender;
 
-   if (element.State == Element.ElementState.Off)
+   if (element.State == Element.ElementState.Up)
    {
     simulation.soundManager.Play("SwitchKeyNonNeutral");
     if (element.Top != null)
@@ -975,7 +981,7 @@ namespace RenviRen.UI
     {
      element.Bottom.TriggerNext();
     }
-    else if (PreviousState == Element.ElementState.Off)
+    else if (PreviousState == Element.ElementState.Up)
     {
      element.Top.TriggerNext();
     }

@@ -2718,7 +2718,7 @@ namespace RenviRen.Vehicles
 
         void c_OnResultTrainCallsInForPower(CommConversation.CommResult result)
         {
-            if (result == CommConversation.CommResult.Ack)
+            if (result == CommConversation.CommResult.Allow)
             {
                 DidRunInToEarthedCatenary = false;
                 EmergencyBrakeTriggered = false;
@@ -2936,7 +2936,7 @@ namespace RenviRen.Vehicles
 
         void c_OnResultDidRunIntoPossession(CommConversation.CommResult result)
         {
-            if (result == CommConversation.CommResult.Ack)
+            if (result == CommConversation.CommResult.Allow)
             {
                 EmergencyBrakeTriggered = false;
                 DriverCommunication = false;

@@ -73,6 +73,7 @@ namespace Signals_Basic.Forms
             if (e.KeyValue == 13)
             {
                 ProcessLine();
+                e.SuppressKeyPress = true;
             }
         }
 
