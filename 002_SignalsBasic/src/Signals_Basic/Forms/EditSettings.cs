@@ -80,6 +80,15 @@ namespace Signals_Basic.Forms {
 			this.Left = Math.Abs((s.WorkingArea.Width - this.Width)/2)  + s.WorkingArea.Left;
 			this.Top =  Math.Abs((s.WorkingArea.Height - this.Height)/2)  + s.WorkingArea.Top;
 			//menu
+			// Mono's TreeNode deserialisation drops the node Names the resx gives, and
+			// AfterSelect matches on them, so they are set again here.
+			settingsTree.Nodes[0].Name = "simulationNode";
+			settingsTree.Nodes[0].Nodes[0].Name = "startDateAndTimeNode";
+			settingsTree.Nodes[0].Nodes[1].Name = "occurrencesNode";
+			settingsTree.Nodes[0].Nodes[2].Name = "delaysNode";
+			settingsTree.Nodes[1].Name = "soundNode";
+			settingsTree.Nodes[2].Name = "languageNode";
+			settingsTree.Nodes[3].Name = "savingNode";
 			simulationPanel.Visible = !showLanguage;
 			// All panels share the origin of contentPanel, and only one is meant to be visible at
 			// a time.
