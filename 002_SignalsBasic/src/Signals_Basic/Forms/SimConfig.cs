@@ -511,7 +511,7 @@ namespace Signals_Basic.Forms
 			{
 				// Hour and minute are added to the selected calendar date. Next(59) adds 0 to 58
 				// seconds, so 12:30 becomes somewhere from 12:30:00 to 12:30:58.
-				SelectedDateTime = calendar.SelectionStart;
+				SelectedDateTime = calendar.SelectionStart.Date;
 				SelectedDateTime = SelectedDateTime.AddHours(Convert.ToDouble(hourValue.Value));
 				SelectedDateTime = SelectedDateTime.AddMinutes(Convert.ToDouble(minuteValue.Value));
 
