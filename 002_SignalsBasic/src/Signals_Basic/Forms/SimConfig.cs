@@ -341,8 +341,8 @@ namespace Signals_Basic.Forms
 			// with the designer's hour of 12.
 			ByPassDateUpdate = true;
 			calendar.TodayDate = Settings.Default.StartDateTime;
-			calendar.SelectionEnd = calendar.TodayDate;
 			calendar.SelectionStart = calendar.TodayDate;
+			calendar.SelectionEnd = calendar.TodayDate;
 			hourValue.Value = Settings.Default.StartDateTime.Hour;
 			minuteValue.Value = Settings.Default.StartDateTime.Minute;
 			ByPassDateUpdate = false;
