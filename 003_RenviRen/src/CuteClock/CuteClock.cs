@@ -81,7 +81,7 @@ namespace CuteClock
             TextAlign = ContentAlignment.MiddleCenter;
             BackColor = Color.Black;
             ForeColor = Color.LimeGreen;
-            Font = new Font(FontFamily.GenericMonospace, 16F, FontStyle.Bold);
+            Font = new Font(FontFamily.GenericMonospace, 12F, FontStyle.Bold);
             Update(time);
             parent.Controls.Add(this);
         }

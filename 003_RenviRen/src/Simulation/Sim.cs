@@ -1606,8 +1606,9 @@ namespace RenviRen.Simulation {
             panel.Image = (Image)rmPanel.GetObject("background");
             #endregion
             // The width leaves a 10-pixel margin from the screen; the height is fixed at 2000
-            // pixels. Both reuse the failure and visibility constants for their values.
-            panel.Size = new Size(Screen.PrimaryScreen.Bounds.Width - MINFAILUREOFFSET, POORVISIBILITYMAX);
+            // pixels. Both reuse the failure and visibility constants for their values, and both
+            // are kept within the panel's MaximumSize, which Mono does not apply by itself.
+            panel.Size = new Size(Math.Min(Screen.PrimaryScreen.Bounds.Width - MINFAILUREOFFSET, panel.MaximumSize.Width), Math.Min(POORVISIBILITYMAX, panel.MaximumSize.Height));
 
             #region attach handlers
             panel.canvas.MouseDown += new MouseEventHandler(canvas_MouseDown);
