@@ -2949,6 +2949,11 @@ namespace RenviRen.Simulation {
         /// </summary>
         public void Unload() {
             timer.Pause();
+            // The switch events are static, so a later simulation would otherwise still call this
+            // one's handlers, which draw on its disposed panel.
+            Switch.stateChange -= new SwitchStateChange(switch_stateChange);
+            Switch.commandedStateChange -= new SwitchStateChange(switch_commandedStateChange);
+            Switch.stateChangeRealLife -= new SwitchStateRealLifeChange(switch_stateChangeRealLife);
             soundManager.Dispose();
             // Bitmaps are static and shared, so after Unload no other Sim can use them.
             foreach (Bitmap b in SwitchKey.bmps) {

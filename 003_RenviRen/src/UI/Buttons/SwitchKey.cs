@@ -99,16 +99,17 @@ namespace RenviRen.UI.Buttons {
         }
 
         /// <summary>
-        /// LinkedSwitch must be set. The real switch is driven only when neither it nor its coupled
-        /// partner is locked, and never for a key without a send button.
+        /// LinkedSwitch must be set. The real switch is driven only when no route holds it or its
+        /// coupled partner (the key's own lock is what the send button carries out), and never for
+        /// a key without a send button.
         /// </summary>
         public void SendButtonPress() {
             bool canMove = true;
             if (LinkedSwitch.CoupledWith != null) {
-                canMove = !LinkedSwitch.CoupledWith.Locked && !LinkedSwitch.Locked;
+                canMove = LinkedSwitch.CoupledWith.Route == 0 && LinkedSwitch.Route == 0;
             }
             else {
-                canMove = !LinkedSwitch.Locked;
+                canMove = LinkedSwitch.Route == 0;
             }
             if (canMove && HasSendButton) MoveSwitchRealLife();
         }
