@@ -198,6 +198,20 @@ namespace RenviRen
         }
 
         /// <summary>
+        /// Takes over the position, command and forced lock of a saved switch, raising no events,
+        /// and drops the indication change still pending from loading; route locks are not taken
+        /// over, since routes are not saved.
+        /// </summary>
+        internal void Restore(Switch saved)
+        {
+            simulation.RemoveDelayedSwitch(this);
+            state = saved.state;
+            commandedState = saved.commandedState;
+            stateRealLife = saved.stateRealLife;
+            forcedLocked = saved.forcedLocked;
+        }
+
+        /// <summary>
         /// Gets or sets the pointstate of this switch as last signalled.
         /// </summary>
         public State CommandedState

@@ -192,6 +192,14 @@ namespace Signals_Basic
                 new ResourceManager(NX_Arnhem.ResourceManager.BaseName, System.Reflection.Assembly.GetExecutingAssembly()),
                 startTime,
                 localization);
+            Begin();
+        }
+
+        /// <summary>
+        /// Joins a new or loaded simulation to the window, loads it and starts it.
+        /// </summary>
+        void Begin()
+        {
             sim.ThisBox = "Lodelo";
 
             sim.KeyValidated = keyValidated;
@@ -582,20 +590,11 @@ namespace Signals_Basic
             Sim.rmSystem_static = new ResourceManager(NX_Arnhem.ResourceManager.BaseName, System.Reflection.Assembly.GetExecutingAssembly());
             if (dlg.ShowDialog() != DialogResult.OK)
                 return;
+            wf = new WaitForm(this);
+            wf.Show();
             sim = this.DeserializeFromFile(dlg.FileName);
-            sim.onSimTimeChange += new OnSimTimeChange(sim_onSimTimeChange);
-            designMenu.Visible = false;
-            pauseToolStripMenuItem.Enabled = true;
-            closeToolStripMenuItem.Enabled = true;
-            saveToolStripMenuItem.Enabled = true;
-            newToolStripMenuItem.Enabled = false;
-            loadToolStripMenuItem.Enabled = false;
-
-            sim.Start();
-            sim.panel.Show();
-            sim.panel.Left = 0;
-            sim.panel.Top = 0;
-            sim.panel.Visible = true;
+            sim.Loc = localization;
+            Begin();
         }
 
         private void trainWaitingAtSignalToolStripMenuItem_Click(object sender, EventArgs e)

@@ -2573,6 +2573,7 @@ namespace RenviRen.Simulation {
             }
 
             LinkSwitchesToSwitches();
+            RestoreSavedStates();
             UpdateLoadValue(currentStep++ / Steps);
             if (debug) {
                 h.Stop();
@@ -3313,133 +3314,46 @@ namespace RenviRen.Simulation {
             timer.OnTick += new SimTimerTick(timer_OnTick);
             timer.onTimeChange += new TimeChange(timer_onTimeChange);
 
-            Size size_sw = Size.Empty;
-            DebugLoading = false;
             toDelete = new List<string>();
-            hitpoints = new HitPointHT();
-            CreatePanel(parent);
-            CreateTrees();
-
-            // Create and Add SwitchKey(s)
-            // --------------------------------------
-            CreateSwitchKeys();
-
-            switchKeys = new List<SwitchKey>();
-
-            SwitchKey.soundTree = soundTree;
-            SwitchKey.rm = rmSystem;
-            // Switch Key sprite sheet
-            // Column 0 - Normal (16x16)
-            // Column 1 - Reverse (16x20)
-            // Column 2 - In the middle (16x16)
-
-            object[] objMiddle ={"SwitchKey", SwitchKeyState.Neutral.ToString()};
-            object[] objThrown ={"SwitchKey", SwitchKeyState.Reverse.ToString()};
-            object[] objNormal ={"SwitchKey", SwitchKeyState.Normal.ToString()};
-
-            Bitmap bmpThrown = rmSystem.GetObject(switchKeyTree.GetString(objThrown)) as Bitmap;
-            Bitmap bmpMiddle = rmSystem.GetObject(switchKeyTree.GetString(objMiddle)) as Bitmap;
-            Bitmap bmpNormal = rmSystem.GetObject(switchKeyTree.GetString(objNormal)) as Bitmap;
-
-            SwitchKey.bmps[1] = bmpMiddle;
-            SwitchKey.bmps[0] = bmpNormal;
-            SwitchKey.bmps[2] = bmpThrown;
-
-            // Load SwitchKeys from the serialization info
-            int switchKeyNum = info.GetInt32("SwitchKeyNum");
-            switchKeys = new List<SwitchKey>();
-            size_sw = Size.Empty;
-            for (int i = 0; i < switchKeyNum; i++) {
-                SwitchKey real = (SwitchKey)info.GetValue("SwitchKey" + i, typeof(SwitchKey));
-                real.onChange += new OnChange(sk_onChange);
-                real.panel = this.panel;
-
-                {// draw switchkey
-                    // Redrawn without the danger component that the normal load path adds, so the
-                    // tree must accept this two-part path.
-                    object[] o ={"SwitchKey", real.State.ToString()};
-                    FastDraw(o, real.Location, switchKeyTree);
-                }
-
-                switchKeys.Add(real);
-
-                {
-                    if (size_sw.IsEmpty) {
-                        object[] o ={"SwitchKey", real.State.ToString()};
-                        Bitmap bmpo = rmSystem.GetObject(switchKeyTree.GetString(o)) as Bitmap;
-                        size_sw = bmpo.Size;
-                        bmpo.Dispose();
-                    }
-                    Rectangle HitRect = new Rectangle(real.Location, size_sw);
-                    hitpoints.Add(HitRect, real);
-                }
+            salary = new Salary(this);
+            // Only the switches and switch keys are taken from the save; Load builds everything
+            // else from the resources as for a new simulation and then puts their states back.
+            savedSwitchKeys = new List<SwitchKey>();
+            for (int i = 0; i < info.GetInt32("SwitchKeyNum"); i++) {
+                savedSwitchKeys.Add((SwitchKey)info.GetValue("SwitchKey" + i, typeof(SwitchKey)));
             }
+            savedSwitches = new List<Switch>();
+            for (int i = 0; i < info.GetInt32("SwitchNum"); i++) {
+                savedSwitches.Add((Switch)info.GetValue("Switch" + i, typeof(Switch)));
+            }
+        }
 
+        private List<SwitchKey> savedSwitchKeys;
+        private List<Switch> savedSwitches;
 
-            // --------------------------------------
-            Switch.rm = rmSystem;
-            Switch.simTimer = timer;
-            Switch.soundTree = soundTree;
-            Switch.stateChange += new SwitchStateChange(switch_stateChange);
-            Switch.commandedStateChange += new SwitchStateChange(switch_commandedStateChange);
-            Switch.stateChangeRealLife += new SwitchStateRealLifeChange(switch_stateChangeRealLife);
-            if (debug && (console != null))
-                console.Write("Loading switches...", Severity.Trivial);
-            switches = new List<Switch>();
-            size_sw = Size.Empty;
-            int switchnum = info.GetInt32("SwitchNum");
-            for (int i = 0; i < switchnum; i++) {
-                Switch sw = (Switch)info.GetValue("Switch" + i, typeof(Switch));
-                sw.lockchange += new SwitchLockChange(sw_lockchange);
-
-                switches.Add(sw);
-
-                if (switches.Count == 1) {
-                    // draw this switch to determine the width and height of its resource
-                    object[] _o ={"Switch", new Int((int)sw.Type), sw.SwitchState.ToString(), sw.LockedString};
-                    Bitmap o = rmSystem.GetObject(switchTree.GetString(_o)) as Bitmap;
-                    size_sw = o.Size;
-                    o.Dispose();
-                }
-                Rectangle swRect = new Rectangle(sw.Location, size_sw);
-                hitpoints.Add(swRect, sw);
-
+        /// <summary>
+        /// For a loaded game, puts the saved positions, commands and locks of the switches and the
+        /// saved key positions on the ones just built, and draws them. A new game has none.
+        /// </summary>
+        private void RestoreSavedStates() {
+            if (savedSwitches == null) {
+                return;
+            }
+            foreach (Switch saved in savedSwitches) {
+                Switch sw = switches.Find(s => s.Number == saved.Number);
+                sw.Restore(saved);
                 object[] obj ={"Switch", new Int((int)sw.Type), sw.SwitchState.ToString(), sw.LockedString};
                 FastDraw(obj, sw.Location, switchTree);
             }
-
-            LinkSwitchKeysToSwitches();
-
-            LinkSwitchesToSwitches();
-            // Signals, buttons, sections and the comm panel are rebuilt from resources, while
-            // switches, keys and tracks come from the saved state; only those three are written in
-            // GetObjectData.
-            CreateSignals();
-            CreateEndButtons();
-            CreateSendButtons();
-            LinkSendButtonsToSwitchKeys();
-
-            tracks = new List<Track>();
-            Track.rm = rmPanel;
-            Track.simTimer = timer;
-            Track.soundTree = soundTree;
-            int trackNum = (int)info.GetValue("TrackNum", typeof(int));
-            for (int i = 0; i < trackNum; i++) {
-                Track t = (Track)info.GetValue("Track" + i, typeof(Track));
-                t.OnDeoccupy += new OnTrackOccupy(track_OnDeoccupy);
-                t.OnOccupy += new OnTrackOccupy(track_OnOccupy);
-                t.simulation = this;
-                tracks.Add(t);
+            // The switches already hold the keys' commands, so setting the keys moves nothing.
+            foreach (SwitchKey saved in savedSwitchKeys) {
+                SwitchKey sk = switchKeys.Find(k => k.Description == saved.Description);
+                sk.Events = false;
+                sk.State = saved.State;
+                sk.Events = true;
+                object[] obj ={"SwitchKey", sk.State.ToString(), sk.Danger ? "Danger" : "NoDanger"};
+                FastDraw(obj, sk.Location, switchKeyTree);
             }
-
-            InitSounds();
-            sounds = true;
-            LoadFlanking();
-            LoadRoutes();
-            CreateConsistList();
-            CreateSections();
-            LinkTracksToSections();
-            LoadCommPanel();
         }
 
         internal bool AlternativeExists(Track track) {
