@@ -12,8 +12,9 @@ namespace Signals_Basic.Forms
         {
             FileVersionInfo fvi = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
             Text = "About " + fvi.ProductName;
+            Main.RegistrationData reg = parent.regData;
             string registration = parent.keyValidated
-                ? "Registered to " + parent.regData.name + " (" + parent.regData.email + ")"
+                ? "Registered to " + reg.name + " (" + reg.email + ")"
                 : "Unregistered" + (parent.keyErrorCode.Length > 0 ? " (key error " + parent.keyErrorCode + ")" : "");
 
             Label info = new Label();
