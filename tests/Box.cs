@@ -45,6 +45,16 @@ namespace Tests
             return (Sim)typeof(Main).GetField("sim", Private).GetValue(main);
         }
 
+        public static T Get<T>(object target, string field)
+        {
+            return (T)target.GetType().GetField(field, Private).GetValue(target);
+        }
+
+        public static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, Private).SetValue(target, value);
+        }
+
         public static object Call(object target, string method, params object[] args)
         {
             return target.GetType().GetMethod(method, Private).Invoke(target, args);
