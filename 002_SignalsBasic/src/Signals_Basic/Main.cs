@@ -331,7 +331,7 @@ namespace Signals_Basic
         {
             FileVersionInfo fvi = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
             this.Text = fvi.ProductName;
-            this.aboutToolStripMenuItem.Text = "About " + fvi.ProductName;
+            this.aboutToolStripMenuItem.Text += " " + fvi.ProductName;
         }
 
         private void Main_Shown(object sender, EventArgs e)
@@ -888,6 +888,13 @@ namespace Signals_Basic
                 proc.StartInfo.UseShellExecute = true;
                 proc.StartInfo.RedirectStandardOutput = false;
                 proc.StartInfo.Arguments = "";
+                // Mono on Linux does not shell-open documents (it only runs programs), so the page
+                // goes to xdg-open there.
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                {
+                    proc.StartInfo.Arguments = Path.Combine(localization.Language, "index.html");
+                    proc.StartInfo.FileName = "xdg-open";
+                }
                 proc.Start();
             }
             catch (Exception)
