@@ -92,6 +92,8 @@ namespace RenviRen
 					description + "_" + i.ToString(), null, null, Direction.Neutral, null, null);
 				t.IsBlockSection = true;
 				t.BlockSection = this;
+				// Driver calls from inside the section name it by this in their TRACK macro.
+				t.FriendlyName = description;
 				t.simulation = this.simulation;
 				t.OnOccupy += new OnTrackOccupy(track_OnOccupy);
 				t.OnDeoccupy += new OnTrackOccupy(track_OnDeoccupy);

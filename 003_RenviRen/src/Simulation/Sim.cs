@@ -3572,6 +3572,9 @@ namespace RenviRen.Simulation {
                         translated = Site.LeftSignal.Description;
                     } else if (Site.RightSignal != null) {
                         translated = Site.RightSignal.Description;
+                    } else {
+                        // A track without signals, such as points, is phoned at its own track key.
+                        translated = Site.FriendlyName;
                     }
                 }
                 if (Site.TrackType == Track.Type.Interior) {

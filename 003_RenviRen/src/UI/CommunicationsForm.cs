@@ -560,6 +560,7 @@ namespace RenviRen.UI
 
      up.onElementStateChange += new Element.OnElementStateChange(elementBlock_onElementStateChange);
      unused.onElementStateChange += new Element.OnElementStateChange(elementBlock_onElementStateChange);
+     bulb.onElementStateChange += new Element.OnElementStateChange(elementBlock_onElementStateChange);
      up.Top = bulb;
      bulb.Width = bitmaps[indices["Off"]].Width;
      unused.Width = bitmaps[indices["Off"]].Width;
@@ -656,7 +657,7 @@ namespace RenviRen.UI
       element.Top.OutGoing.macros.Add("NEIGHBOUR", element.Name);
       // ALTERNATIVE is "SPAWN_" plus the upper-cased neighbour name plus "_0", so a neighbour
       // named "North" gives "SPAWN_NORTH_0". The same string is looked up as a track just below,
-      // and again when the call returns Proceed or Cancel.
+      // and again when the call returns Proceed, Cancel or Ack.
       element.Top.OutGoing.macros.Add("ALTERNATIVE", "SPAWN_" + element.Name.ToUpper() + "_0");
 
       Track alternative = simulation.TrackByDescription("SPAWN_" + element.Name.ToUpper() + "_0");
@@ -671,7 +672,7 @@ namespace RenviRen.UI
        element.Top.OutGoing.Option = false;
       }
       // The neighbour name travels as the conversation tag, so OutGoing_OnResultSenderTag can find
-      // the neighbour's tracks for Wait and AllowAlternative.
+      // the neighbour's tracks for Allow and AllowAlternative.
       string tag = element.Name;
       element.Top.OutGoing.Tag = tag;
       element.Top.OutGoing.OnResultSenderTag +=new CommConversation.CommConversationResultWithSenderAndTag(OutGoing_OnResultSenderTag);

@@ -3500,8 +3500,10 @@ namespace RenviRen.Vehicles
 
             if (Speed != 0.0D)
             {
-                // Any call the train has queued is cancelled as soon as it moves.
+                // Any call the train has queued is cancelled as soon as it moves, and with it the
+                // driver's busy flag, or a later emergency stop would never be phoned in.
                 this.simulation.commSystem.CancelCallFromTrain(ID);
+                DriverCommunication = false;
             }
 
             // onStopOrStart fires once on stopping and once on restarting above 1.5 m/s.
