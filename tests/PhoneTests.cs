@@ -36,6 +36,7 @@ namespace Tests
             Set(comm, "outgoing", new Queue<CommConversation>());
             CommConversation.commSystem = comm;
             sim.soundManager = new SoundManager(IntPtr.Zero);
+            sim.ThisBox = "Lodelo";
             sim.tracks = new List<Track>();
             sim.trackHashed = new Hashtable();
         }
@@ -106,7 +107,8 @@ namespace Tests
         public void AllowingAPossessionStartsTheWorksAndPays()
         {
             EngineeringWorkItem.simulation = sim;
-            var site = new Track(Point.Empty, Track.Type.Boundary, 300, 80, null, null, "P1", null, null, RenviRen.Direction.Neutral, "", "");
+            var site = new Track(Point.Empty, Track.Type.Boundary, 100, 80, null, null, "W1", null, null, RenviRen.Direction.Neutral, "", "") { FriendlyName = "Points 1" };
+            Assert.Equal("Points 1", Run(sim, "TranslateTrackToPhone", site));
             var works = new EngineeringWorkItem(sim.timer.Now, sim.timer.Now.AddMinutes(10), site, EngineeringWorkType.Unspecified);
             CommConversation call = Call(Kind.EngineeringManagerRequestsTrackPossession);
             call.OnResult += r => Run(works, "c_OnResult", r);
@@ -133,6 +135,21 @@ namespace Tests
             call.OnResult += r => Run(train, "c_OnResultTrainCallsInForPower", r);
             call.State = 4;
             Assert.True(!train.EmergencyBrakeTriggered && train.Physics.PantographIsUp);
+        }
+
+        [Fact]
+        public void ADriversCallFromInsideABlockCanBeAnswered()
+        {
+            Section block = Spawn("SPAWN_OOSTVEEN_0", RenviRen.Direction.Left, Section.Type.Cooperative).sectionLeft;
+            var train = new Consist(sim, RenviRen.Vehicles.Type.Passenger, "3052", 80, 100, RenviRen.Vehicles.Direction.Left, false, "Haverdam", false);
+            train.On.Enqueue(block.Tracks[0]);
+            var lamp = new Element("BULB", Element.ElementType.Lamp, Element.ElementState.Off, Point.Empty);
+            comm.AddEndPoint(block.ShortDescription, lamp);
+            Set(comm, "bitTranslations", new Dictionary<string, string>());
+            comm.buttonRequested += (s, text, next, c) => { };
+            Run(train, "CallInForRunIntoEarthedCatenary");
+            lamp.Conversation.State = 1;
+            Assert.Equal(1, lamp.Conversation.State);
         }
 
         [Fact]
