@@ -438,7 +438,7 @@ namespace RenviRen.TimeTable
 
         /// <summary>
         /// Every result clears DirChangeRequested so a new request can be made; only the retry
-        /// delay differs: 30-60 s after Accept, 10-30 s after Indeterminate, 600-900 s after Deny.
+        /// delay differs: 30-60 s after Allow, 10-30 s after Indeterminate, 600-900 s after Deny.
         /// </summary>
         private void conversation_OnResultUniqueDirection(CommConversation.CommResult result, string ID)
         {
