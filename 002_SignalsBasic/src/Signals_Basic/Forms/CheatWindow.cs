@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using Common.Helpers;
 using RenviRen.Simulation;
@@ -50,7 +51,7 @@ namespace Signals_Basic.Forms
                 return;
             trains.BeginUpdate();
             trains.Items.Clear();
-            foreach (TimeTableItem item in sim.schedule.GetUnspawned(MINUTES, MINTRAINS))
+            foreach (TimeTableItem item in sim.schedule.GetUnspawned(MINUTES, MINTRAINS).OrderBy(i => i.EntryPoint_time))
             {
                 ListViewItem row = new ListViewItem(DateHelper.FormatTime(item.EntryPoint_time));
                 row.SubItems.Add(item.Train_ID);
