@@ -7,31 +7,21 @@ using System.IO;
 
 namespace Microsoft.DirectX.DirectSound
 {
-    public enum CooperativeLevel { Normal = 1, Priority = 2, WritePrimary = 3 }
+    public enum CooperativeLevel { Normal = 1 }
 
     public enum BufferPlayFlags { Default = 0, Looping = 1 }
 
-    public class Device : IDisposable
+    public class Device
     {
-        public Guid DeviceGuid { get; private set; }
-
-        public Device() : this(DevicesCollection.DefaultDevice) { }
+        public Device() { }
 
         public Device(Guid guidDev)
         {
             if (guidDev != DevicesCollection.DefaultDevice)
                 throw new ArgumentException("No such sound device: " + guidDev);
-            DeviceGuid = guidDev;
         }
 
-        public CooperativeLevel Level { get; private set; }
-
-        public void SetCooperativeLevel(IntPtr owner, CooperativeLevel level)
-        {
-            Level = level;
-        }
-
-        public void Dispose() { }
+        public void SetCooperativeLevel(IntPtr owner, CooperativeLevel level) { }
     }
 
     public class BufferDescription
@@ -46,15 +36,12 @@ namespace Microsoft.DirectX.DirectSound
     public struct BufferStatus
     {
         public bool Playing;
-        public bool Looping;
     }
 
     public struct WaveFormat
     {
-        public short Channels;
         public int SamplesPerSecond;
         public short BitsPerSample;
-        public int AverageBytesPerSecond;
     }
 
     public class Buffer : IDisposable
@@ -99,7 +86,7 @@ namespace Microsoft.DirectX.DirectSound
             {
                 if (playing && !looping && (DateTime.Now - started).TotalSeconds >= seconds)
                     playing = false;
-                return new BufferStatus { Playing = playing, Looping = playing && looping };
+                return new BufferStatus { Playing = playing };
             }
         }
 
@@ -139,6 +126,7 @@ namespace Microsoft.DirectX.DirectSound
                 if (new string(r.ReadChars(4)) != "WAVE")
                     throw new InvalidDataException("Not a WAVE file: " + fileName);
                 WaveFormat format = new WaveFormat();
+                int bytesPerSecond = 0;
                 bool haveFormat = false;
                 while (r.BaseStream.Position + 8 <= r.BaseStream.Length)
                 {
@@ -147,17 +135,16 @@ namespace Microsoft.DirectX.DirectSound
                     long next = r.BaseStream.Position + size + (size & 1);
                     if (id == "fmt ")
                     {
-                        r.ReadInt16();
-                        format.Channels = r.ReadInt16();
+                        r.ReadInt32();
                         format.SamplesPerSecond = r.ReadInt32();
-                        format.AverageBytesPerSecond = r.ReadInt32();
+                        bytesPerSecond = r.ReadInt32();
                         r.ReadInt16();
                         format.BitsPerSample = r.ReadInt16();
                         haveFormat = true;
                     }
-                    else if (id == "data" && haveFormat && format.AverageBytesPerSecond > 0)
+                    else if (id == "data" && haveFormat && bytesPerSecond > 0)
                     {
-                        seconds = (double)size / format.AverageBytesPerSecond;
+                        seconds = (double)size / bytesPerSecond;
                     }
                     r.BaseStream.Position = next;
                 }
@@ -172,7 +159,6 @@ namespace Microsoft.DirectX.DirectSound
     {
         public string Description;
         public Guid DriverGuid;
-        public string ModuleName;
     }
 
     /// <summary>Enumerates the one device there is. Current is null until MoveNext.</summary>
@@ -181,11 +167,9 @@ namespace Microsoft.DirectX.DirectSound
         internal static readonly Guid DefaultDevice = new Guid("def00000-9c6d-47ed-aaf1-4dda8f2b5c03");
         static readonly DeviceInformation[] devices =
         {
-            new DeviceInformation { Description = "Primary Sound Driver", DriverGuid = DefaultDevice, ModuleName = "" }
+            new DeviceInformation { Description = "Primary Sound Driver", DriverGuid = DefaultDevice }
         };
         int position = -1;
-
-        public int Count { get { return devices.Length; } }
 
         public object Current
         {

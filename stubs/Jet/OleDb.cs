@@ -9,17 +9,14 @@ using Mono.Data.Sqlite;
 
 namespace System.Data.OleDb
 {
-    public sealed class OleDbConnection : IDisposable
+    public sealed class OleDbConnection
     {
         readonly SqliteConnection connection;
 
         public OleDbConnection(string connectionString)
         {
-            ConnectionString = connectionString;
             connection = new SqliteConnection("Data Source=" + DataSource(connectionString) + ";Version=3;Read Only=True;FailIfMissing=True;");
         }
-
-        public string ConnectionString { get; private set; }
 
         public ConnectionState State { get { return connection.State; } }
 
@@ -40,11 +37,9 @@ namespace System.Data.OleDb
         public void Open() { connection.Open(); }
 
         public void Close() { connection.Close(); }
-
-        public void Dispose() { connection.Dispose(); }
     }
 
-    public sealed class OleDbCommand : IDisposable
+    public sealed class OleDbCommand
     {
         readonly SqliteCommand command;
 
@@ -57,11 +52,9 @@ namespace System.Data.OleDb
         {
             return new OleDbDataReader(command.ExecuteReader());
         }
-
-        public void Dispose() { command.Dispose(); }
     }
 
-    public sealed class OleDbDataReader : IDisposable
+    public sealed class OleDbDataReader
     {
         readonly SqliteDataReader reader;
 
@@ -91,7 +84,5 @@ namespace System.Data.OleDb
         public DateTime GetDateTime(int i) { return reader.GetDateTime(i); }
 
         public void Close() { reader.Close(); }
-
-        public void Dispose() { reader.Dispose(); }
     }
 }
