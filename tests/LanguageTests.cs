@@ -35,6 +35,7 @@ namespace Tests
                 Choose(main, 1);
                 Assert.Equal("Simulatie", simulation.Text.Replace("&", ""));
                 Assert.Equal("Pauze", Box.Get<ToolStripMenuItem>(main, "pauseToolStripMenuItem").Text.Replace("&", ""));
+                Assert.Equal("Over Signals Basic", Box.Get<ToolStripMenuItem>(main, "aboutToolStripMenuItem").Text.Replace("&", ""));
                 main.InitNew();
                 Assert.StartsWith("Post", Box.SimOf(main).Loc.Get(0, "Dispatcher"));
                 Box.SimOf(main).Unload();

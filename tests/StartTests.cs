@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows.Forms;
 using Signals_Basic;
 using Signals_Basic.Forms;
+using Signals_Basic.Properties;
 using Xunit;
 
 namespace Tests
@@ -32,7 +33,7 @@ namespace Tests
         }
 
         [Fact]
-        public void FirstStartSettingsOpenOnTheLanguagePageAndTheTreeShowsEachPage()
+        public void SettingsOpenOnTheLanguagePageShowEachPageAndCancelKeepsTheSavedValues()
         {
             Main main = Box.NewMain();
             EditSettings settings = new EditSettings(main, true);
@@ -45,6 +46,13 @@ namespace Tests
             Assert.False(Box.Get<Panel>(settings, "languagePanel").Visible);
             tree.SelectedNode = tree.Nodes[0].Nodes[2];
             Assert.True(Box.Get<Panel>(settings, "delaysPanel").Visible);
+
+            // Cancel leaves the settings as last saved.
+            bool before = Settings.Default.ShowSettingsBeforeSim;
+            Box.Get<CheckBox>(settings, "simulationShowSettingsCheckBox").Checked = !before;
+            Assert.Equal(!before, Settings.Default.ShowSettingsBeforeSim);
+            Box.Call(settings, "cancelButton_Click", null, EventArgs.Empty);
+            Assert.Equal(before, Settings.Default.ShowSettingsBeforeSim);
             settings.Dispose();
             main.Dispose();
         }

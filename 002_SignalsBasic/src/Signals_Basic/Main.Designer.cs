@@ -742,7 +742,6 @@ namespace Signals_Basic
             this.spacer,
             this.salaryLabel});
             this.statusStrip.Name = "statusStrip";
-            this.statusStrip.DoubleClick += new System.EventHandler(this.statusStrip_DoubleClick);
             // 
             // speedLabel
             // 

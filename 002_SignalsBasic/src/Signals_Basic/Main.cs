@@ -209,6 +209,8 @@ namespace Signals_Basic
             {
                 sim.Console = new Common.Debug.DebugConsole();
                 new Commands(sim.Console, sim).Owner = sim.Console;
+                statusStrip.DoubleClick -= statusStrip_DoubleClick;
+                statusStrip.DoubleClick += statusStrip_DoubleClick;
             }
 
             sim.loadUpdate += new LoadUpdate(sim_loadUpdate);
@@ -229,6 +231,7 @@ namespace Signals_Basic
 
             notebook = new RenviRen.UI.NoteForm(sim, this);
             pauseToolStripMenuItem.Enabled = true;
+            spawnToolStripMenuItem.Enabled = true;
             closeToolStripMenuItem.Enabled = true;
             saveToolStripMenuItem.Enabled = true;
             newToolStripMenuItem.Enabled = false;
@@ -335,7 +338,7 @@ namespace Signals_Basic
         {
         }
 
-        private void Main_Load(object sender, EventArgs e)
+        internal void Main_Load(object sender, EventArgs e)
         {
             FileVersionInfo fvi = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
             this.Text = fvi.ProductName;
@@ -413,9 +416,11 @@ namespace Signals_Basic
             {
                 sim.Unload();
                 pauseToolStripMenuItem.Enabled = false;
+                spawnToolStripMenuItem.Enabled = false;
                 closeToolStripMenuItem.Enabled = false;
                 saveToolStripMenuItem.Enabled = false;
                 newToolStripMenuItem.Enabled = true;
+                loadToolStripMenuItem.Enabled = true;
                 salaryLabel.Visible = false;
                 speedLabel.Visible = false;
 
@@ -423,6 +428,8 @@ namespace Signals_Basic
                 SalaryViewer.Close();
                 FutureWorks.Close();
                 CheatWindow.Close();
+                if (catenarySwitchesForm != null)
+                    catenarySwitchesForm.Close();
 
                 notebook = null;
                 salaryViewer = null;

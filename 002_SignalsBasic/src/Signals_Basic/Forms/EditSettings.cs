@@ -187,11 +187,12 @@ namespace Signals_Basic.Forms {
 
 		#region Exit Buttons
 		/// <summary>
-		/// Closes without Save. Values the handlers already put into Settings.Default are not
-		/// reloaded here.
+		/// Closes without Save. The values the handlers already put into Settings.Default are
+		/// reloaded, so the settings stay as last saved.
 		/// </summary>
 		private void cancelButton_Click(object sender, System.EventArgs e)
 		{
+			Properties.Settings.Default.Reload();
 			Close();
 		}
 		
@@ -230,6 +231,8 @@ namespace Signals_Basic.Forms {
 
 				LanguageManager.Instance.ChangeCurrentThreadUICulture(culture);
 				LanguageManager.Instance.ChangeLanguage(parent);
+				// The resources give the bare About text; Main_Load appends the program's name.
+				parent.Main_Load(parent, EventArgs.Empty);
 				if(parent.startForm != null)
 				{
 					LanguageManager.Instance.ChangeLanguage(parent.startForm);
