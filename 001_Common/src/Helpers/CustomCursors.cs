@@ -39,7 +39,8 @@ namespace Common.Helpers
             for (int y = height - 1; y >= 0; y--)
                 for (int x = 0; x < width; x++)
                     writer.Write(bmp.GetPixel(x, y).ToArgb());
-            for (int y = height - 1; y >= 0; y--) {
+            for (int y = height - 1; y >= 0; y--)
+            {
                 byte[] mask = new byte[maskRow];
                 for (int x = 0; x < width; x++)
                     if (bmp.GetPixel(x, y).A < 128)
