@@ -108,7 +108,10 @@ namespace RenviRen.Infrastructure
                         {
                             if (this.destination.Feeder != this.source.Feeder) // i.e. mis - earth
                             {
-                               CatenaryNetwork.TriggerTrip(this.destination.Feeder, simulation); CatenaryNetwork.TriggerTrip(this.source.Feeder, simulation);
+                               // The first trip clears the feeders of both joined groups, so the source
+                               // feeder is read before it.
+                               string sourceFeeder = this.source.Feeder;
+                               CatenaryNetwork.TriggerTrip(this.destination.Feeder, simulation); CatenaryNetwork.TriggerTrip(sourceFeeder, simulation);
                             }
                         }
 
