@@ -23,16 +23,16 @@ namespace Tests
         }
 
         [Fact]
-        public void VolumeMapsPercentOntoAttenuationAndMuteRestoresIt()
+        public void VolumeReadsBackThePercentThroughMute()
         {
             sound.Volume = 100;
-            Assert.Equal(0, sound.Volume);
+            Assert.Equal(100, sound.Volume);
             sound.Volume = 50;
-            Assert.Equal(-1500, sound.Volume);
+            Assert.Equal(50, sound.Volume);
             sound.Mute = true;
-            Assert.Equal(-10000, sound.Volume);
+            Assert.Equal(50, sound.Volume);
             sound.Mute = false;
-            Assert.Equal(-1500, sound.Volume);
+            Assert.Equal(50, sound.Volume);
         }
 
         [Fact]
@@ -40,7 +40,7 @@ namespace Tests
         {
             sound.Mute = true;
             sound.Mute = false;
-            Assert.Equal(0, sound.Volume);
+            Assert.Equal(100, sound.Volume);
         }
 
         [Fact]
@@ -57,10 +57,10 @@ namespace Tests
         }
 
         [Fact]
-        public void LengthCountsTheWholeFileAsTwoChannels()
+        public void LengthCountsTheWholeFileOverItsChannels()
         {
-            // 8044 bytes at 8000 Hz, 16 bits: 8044 * 8 / (8000 * 16) / 2
-            Assert.Equal(8044 * 8d / (8000 * 16) / 2, sound.LengthOf("Ring"), 6);
+            // 8044 bytes at 8000 Hz, 16 bits, one channel: 8044 * 8 / (8000 * 16)
+            Assert.Equal(8044 * 8d / (8000 * 16), sound.LengthOf("Ring"), 6);
             Assert.Throws<System.Collections.Generic.KeyNotFoundException>(() => sound.LengthOf("Unknown"));
         }
 

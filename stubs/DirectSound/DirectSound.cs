@@ -40,6 +40,7 @@ namespace Microsoft.DirectX.DirectSound
 
     public struct WaveFormat
     {
+        public short Channels;
         public int SamplesPerSecond;
         public short BitsPerSample;
     }
@@ -135,7 +136,8 @@ namespace Microsoft.DirectX.DirectSound
                     long next = r.BaseStream.Position + size + (size & 1);
                     if (id == "fmt ")
                     {
-                        r.ReadInt32();
+                        r.ReadInt16();
+                        format.Channels = r.ReadInt16();
                         format.SamplesPerSecond = r.ReadInt32();
                         bytesPerSecond = r.ReadInt32();
                         r.ReadInt16();

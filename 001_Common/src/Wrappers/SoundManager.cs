@@ -53,6 +53,7 @@ namespace Common.Wrappers
         List<CurrentPlaying> currentPlaying;
         List<SecondaryBuffer> disposed;
         List<UserDispose> userDispose;
+        private readonly object listLock = new object();
 
         private void CreateDevice(IntPtr handle)
         {
@@ -98,7 +99,7 @@ namespace Common.Wrappers
             currentPlaying = new List<CurrentPlaying>();
             disposed = new List<SecondaryBuffer>();
             // Reaper runs every 1.2 seconds on a thread-pool thread and shares these lists with
-            // the UI-thread callers without locking.
+            // the UI-thread callers under listLock.
             expired = new Timer(1200);
             expired.Elapsed += new ElapsedEventHandler(expired_Elapsed);
             expired.Start();
@@ -121,27 +122,31 @@ namespace Common.Wrappers
         {
             get
             {
-                return volume;
+                return (RememberVolume + 3000) / 30;
             }
             set
             {
                 // maps a 0-100 range onto the buffer's attenuation range
-                volume = 30 * value - 3000;
-                RememberVolume = volume;
+                RememberVolume = 30 * value - 3000;
+                if (!mute)
+                    volume = RememberVolume;
                 SetVolumeCurrentlyPlaying(volume);
             }
         }
         /// <summary>
         /// Writes the volume field, not vol; every caller passes volume, so both are the same
-        /// today. Only buffers in toDispose and userDispose change; new buffers pick up Volume when
-        /// played.
+        /// today. Only buffers in toDispose and userDispose change; new buffers pick up the current
+        /// volume when played.
         /// </summary>
         private void SetVolumeCurrentlyPlaying(int vol)
         {
-            foreach (SecondaryBuffer b in toDispose)
+            lock (listLock)
             {
-                if (!b.Disposed)
-                    b.Volume = volume;
+                foreach (SecondaryBuffer b in toDispose)
+                {
+                    if (!b.Disposed)
+                        b.Volume = volume;
+                }
             }
             foreach (UserDispose ud in userDispose)
             {
@@ -176,16 +181,18 @@ namespace Common.Wrappers
                 // does not catch it.
                 System.IO.FileStream fs = new System.IO.FileStream(soundFiles[soundName], System.IO.FileMode.Open);
                 SecondaryBuffer b = new SecondaryBuffer(soundFiles[soundName], bDesc, this.dSound);
-                // Seconds = bits in file / (rate * bits per sample) / 2, treating the clip as two
-                // channels and counting the header bytes as audio. Example: 1,764,000 bytes at
-                // 44100 Hz, 16-bit gives 10.0.
-                soundLengths.Add(soundName, (fs.Length * 8d) / (b.Format.SamplesPerSecond * b.Format.BitsPerSample) / 2d);
+                // Seconds = bits in file / (rate * bits per sample) / channels, counting the header
+                // bytes as audio. Example: 1,764,000 bytes at
+                // 44100 Hz, 16-bit stereo gives 10.0.
+                soundLengths.Add(soundName, (fs.Length * 8d) / (b.Format.SamplesPerSecond * b.Format.BitsPerSample) / b.Format.Channels);
                 b.Dispose(); fs.Close(); fs.Dispose();
             }
             return soundLengths[soundName];
         }
         void expired_Elapsed(object sender, ElapsedEventArgs e)
         {
+            lock (listLock)
+            {
             try
             {
                 foreach (SecondaryBuffer b in toDispose)
@@ -224,6 +231,7 @@ namespace Common.Wrappers
             catch (Exception err) { }
             // disposed is scratch space for one tick and must be empty before the next.
             disposed.Clear();
+            }
         }
         public void AddFile(string name, string file)
         {
@@ -251,14 +259,17 @@ namespace Common.Wrappers
                 try
                 {
                     SecondaryBuffer buffer = new SecondaryBuffer(file, bDesc, this.dSound);
-                    toDispose.Add(buffer);
-                    CurrentPlaying cp = new CurrentPlaying();
-                    cp.buffer = buffer;
-                    cp.name = name;
-                    currentPlaying.Add(cp);
-                    // Volume is set before Play so a muted manager never sounds the first samples.
-                    buffer.Volume = Volume;
-                    buffer.Play(0, BufferPlayFlags.Default);
+                    lock (listLock)
+                    {
+                        toDispose.Add(buffer);
+                        CurrentPlaying cp = new CurrentPlaying();
+                        cp.buffer = buffer;
+                        cp.name = name;
+                        currentPlaying.Add(cp);
+                        // Volume is set before Play so a muted manager never sounds the first samples.
+                        buffer.Volume = volume;
+                        buffer.Play(0, BufferPlayFlags.Default);
+                    }
                 }
                 catch (Exception e) { }
             }
@@ -286,7 +297,7 @@ namespace Common.Wrappers
                     o.buffer = buffer;
                     o.name = name;
                     userDispose.Add(o);
-                    buffer.Volume = Volume;
+                    buffer.Volume = volume;
                     buffer.Play(0, BufferPlayFlags.Looping);
                 }
                 catch (Exception e) { }
@@ -313,7 +324,7 @@ namespace Common.Wrappers
                     o.buffer = buffer;
                     o.name = name;
                     userDispose.Add(o);
-                    buffer.Volume = Volume;
+                    buffer.Volume = volume;
                     buffer.Play(0, BufferPlayFlags.Looping);
                 }
                 catch (Exception e) { }
@@ -343,11 +354,14 @@ namespace Common.Wrappers
         /// </summary>
         public void KillNonRepeating(string name)
         {
-            for (int i = 0; i < currentPlaying.Count; i++)
+            lock (listLock)
             {
-                if (currentPlaying[i].name == name)
+                for (int i = 0; i < currentPlaying.Count; i++)
                 {
-                    currentPlaying[i].buffer.Stop();
+                    if (currentPlaying[i].name == name)
+                    {
+                        currentPlaying[i].buffer.Stop();
+                    }
                 }
             }
         }
@@ -357,14 +371,17 @@ namespace Common.Wrappers
         public bool IsPlaying(string name)
         {
             bool found = false;
-            foreach (CurrentPlaying cp in currentPlaying)
+            lock (listLock)
             {
-                if (name == cp.name)
+                foreach (CurrentPlaying cp in currentPlaying)
                 {
-                    if (cp.buffer.Status.Playing)
+                    if (name == cp.name)
                     {
-                        found = true;
-                        break;
+                        if (cp.buffer.Status.Playing)
+                        {
+                            found = true;
+                            break;
+                        }
                     }
                 }
             }
