@@ -127,6 +127,7 @@ namespace Signals_Basic.Design
         {
             // Discards the entry in progress without storing it and restores the full list.
             this.ActiveFlank = null;
+            this.addButton.Enabled = false;
             this.ConnectFlankToGUI();
             this.startButton.Enabled = true;
             this.cancelButton.Enabled = false;
@@ -393,6 +394,7 @@ namespace Signals_Basic.Design
                 if (this.cancelButton.Enabled)
                 {
                     this.ActiveFlank = null;
+                    this.addButton.Enabled = false;
                     this.ConnectFlankToGUI();
                     this.startButton.Enabled = true;
                     this.cancelButton.Enabled = false;
