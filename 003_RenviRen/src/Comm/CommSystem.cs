@@ -320,8 +320,8 @@ namespace RenviRen.Comm
 
         internal void RequestMacroButton(string buttonID, string[] replace, int nextState, CommConversation commConversation)
         {
-            // Checks buttonRequested but raises buttonRequestedWithTag, which can be null.
-            if (buttonRequested != null)
+            // Raises buttonRequestedWithTag only when it has listeners.
+            if (buttonRequestedWithTag != null)
             {
                 // replace holds the macro key in [0] and its value in [1]; the value is also
                 // passed as the button tag.
