@@ -245,6 +245,7 @@ namespace RenviRen.GamePlay
                 // Repeats the request at once with a new conversation.
                 if (result == CommConversation.CommResult.Indeterminate)
                 {
+                    this.Calling = true;
                     this.InitiateCall();
                 }
             }
@@ -274,6 +275,7 @@ namespace RenviRen.GamePlay
 
                 if (result == CommConversation.CommResult.Indeterminate)
                 {
+                    this.Calling = true;
                     this.InitiateCall();
                 }
             }
