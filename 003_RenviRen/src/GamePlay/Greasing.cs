@@ -109,6 +109,7 @@ namespace RenviRen.GamePlay
                 if ((t.StartTime < simulation.timer.Now))
                 {
                     t.Active = true;
+                    t.Index = 0;
                     // The first walk uses the first item's offset exactly, with no random spread.
                     t.WalkingTimeTarget = simulation.timer.Now.AddMinutes(t.Current.Time);                    
                     // Pushing the start to MaxValue makes this block fire only once per scheduled
@@ -145,8 +146,8 @@ namespace RenviRen.GamePlay
             }
         }
         /// <summary>
-        /// Moves a tour on when its current point is thrown in the simulation; the last point never
-        /// advances, so the tour rests there.
+        /// Moves a tour on when its current point is thrown in the simulation; the tour ends when its
+        /// last point is thrown.
         /// </summary>
         void Switch_stateChangeRealLife(object sender, SwitchStateChangeArgs e)
         {
@@ -162,6 +163,11 @@ namespace RenviRen.GamePlay
                         // exclusive.
                         t.WalkingTimeTarget = simulation.timer.Now.AddSeconds(simulation.RandomProvider.Next(t.Current.Time * 60 - 15, t.Current.Time * 60 + 15));
                     }
+                }
+                else if ((object)t.Current.Sw == (object)(sender as Switch) && t.Active && t.WalkingTimeTarget == DateTime.MaxValue)
+                {
+                    t.Active = false;
+                    t.CallTimeTarget = DateTime.MaxValue;
                 }
             }
         }
