@@ -110,6 +110,7 @@ namespace RenviRen.Infrastructure
                         TriggerTrip(originalFeeder, cg.Simulation);
                         ClearVisitedGroups(cg.Simulation);
                         TriggerTrip(tripFeeder, cg.Simulation);
+                        break;
                     }
                 }
             }
