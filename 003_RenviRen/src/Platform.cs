@@ -118,6 +118,7 @@ namespace RenviRen
 			int distanceSignalRight)
 		{	
 			this.Station = station;	
+			this.Name = name;
 			this.Number = platformNumber;	
 			this.PreferredStop = preferredStop;
 			this.DistanceSignalLeft = distanceSignalLeft;
