@@ -68,7 +68,7 @@ namespace RenviRen.Routes
                     f.Trigger = tk;
                     foreach (XmlNode sn in n.ChildNodes)
                     {
-                        f.AddSwitch(simulation.SwitchByNumber(Convert.ToInt32(sn.Attributes["id"].Value)), (Switch.State)Convert.ToInt32(sn.Value), Convert.ToBoolean(sn.Attributes["Wish"].Value));
+                        f.AddSwitch(simulation.SwitchByNumber(Convert.ToInt32(sn.Attributes["id"].Value)), (Switch.State)Convert.ToInt32(sn.InnerText), Convert.ToBoolean(sn.Attributes["Wish"].Value));
                     }
                     tmp.Add(f);
                 }
@@ -138,7 +138,7 @@ namespace RenviRen.Routes
                         f.Trigger = tk;
                         foreach (XmlNode sn in n.ChildNodes)
                         {
-                            f.AddSwitch(simul.SwitchByNumber(Convert.ToInt32(sn.Attributes["id"].Value)), (Switch.State)Convert.ToInt32(sn.Value), Convert.ToBoolean(sn.Attributes["Wish"].Value));
+                            f.AddSwitch(simul.SwitchByNumber(Convert.ToInt32(sn.Attributes["id"].Value)), (Switch.State)Convert.ToInt32(sn.InnerText), Convert.ToBoolean(sn.Attributes["Wish"].Value));
                         }
                         tmp.Add(f);
                     }
@@ -180,7 +180,7 @@ namespace RenviRen.Routes
                         f.Trigger = tk;
                         foreach (XmlNode sn in n.ChildNodes)
                         {
-                            f.AddSwitch(simul.SwitchByNumber(Convert.ToInt32(sn.Attributes["id"].Value)), (Switch.State)Convert.ToInt32(sn.Value), Convert.ToBoolean(sn.Attributes["Wish"].Value));
+                            f.AddSwitch(simul.SwitchByNumber(Convert.ToInt32(sn.Attributes["id"].Value)), (Switch.State)Convert.ToInt32(sn.InnerText), Convert.ToBoolean(sn.Attributes["Wish"].Value));
                         }
                         tmp.Add(f);
                     }
