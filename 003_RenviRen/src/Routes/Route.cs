@@ -92,7 +92,7 @@ namespace RenviRen.Routes
             {
                 if (item.AsObject is Track)
                     if (item.AsTrack.MaxSpeed < retVal)
-                        retVal = item.AsTrack.RatedSpeed;
+                        retVal = item.AsTrack.MaxSpeed;
 
                 if (item.AsObject is Switch)
                     switch (item.RequiredState)
