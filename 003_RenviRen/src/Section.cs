@@ -260,16 +260,16 @@ namespace RenviRen
 						}
 					}
 
-					// The clearing branches run only when no light was switched on above (b is
-					// false), so each assignment raises at most one light event.
-					if (leftLight == SectionLightState.On && oldDirection == Direction.Left && !b && directionFlag != oldDirection)
+					// The clearing branches run whether or not a light was switched on above, so a
+					// direct change from one side to the other clears the old light.
+					if (leftLight == SectionLightState.On && oldDirection == Direction.Left && directionFlag != oldDirection)
 					{
 						leftLight = SectionLightState.Off;
 						onDirectionLeftChange(new System.EventArgs());
 						b = true;
 					}
 
-					if (rightLight == SectionLightState.On && oldDirection == Direction.Right && !b && directionFlag != oldDirection)
+					if (rightLight == SectionLightState.On && oldDirection == Direction.Right && directionFlag != oldDirection)
 					{
 						rightLight = SectionLightState.Off;
 						onDirectionRightChange(new System.EventArgs());
@@ -502,9 +502,9 @@ namespace RenviRen
 
 		/// <summary>
 		/// Walks from a boundary into the section, along the interior tracks, and out through the
-		/// opposite boundary. The index arithmetic for Right runs towards lower indices, the
-		/// reverse of how FirstTrack enters the section. A track that is neither a boundary nor an
-		/// interior track has index -1, so it yields Left when running right and tracks[0] when
+		/// opposite boundary. The index arithmetic for Right runs towards higher indices, matching
+		/// how FirstTrack enters the section. A track that is neither a boundary nor an
+		/// interior track has index -1, so it yields tracks[0] when running right and Right when
 		/// running left.
 		/// </summary>
 		internal Track NextTrack(Track track, RenviRen.Vehicles.Direction direction)
@@ -516,9 +516,9 @@ namespace RenviRen
 				{
 					b = this.FirstTrack(direction);
 				}
-				else if (this.Tracks.IndexOf(track) - 1 >= 0)
+				else if (this.Tracks.IndexOf(track) + 1 < this.Tracks.Count)
 				{
-					b = this.Tracks[this.Tracks.IndexOf(track) - 1];
+					b = this.Tracks[this.Tracks.IndexOf(track) + 1];
 				}
 				else b = Left;
 			}
@@ -528,9 +528,9 @@ namespace RenviRen
 				{
 					b = this.FirstTrack(direction);
 				}
-				else if (Tracks.IndexOf(track) + 1 < Tracks.Count)
+				else if (Tracks.IndexOf(track) - 1 >= 0)
 				{
-					b = Tracks[Tracks.IndexOf(track) + 1];
+					b = Tracks[Tracks.IndexOf(track) - 1];
 				}
 				else
 				{
