@@ -68,7 +68,7 @@ namespace RenviRen.Simulation
         private DateTime timeToBecomeUnsafe;
 
         /// <summary>
-        /// Set only when the crossing first enters Closed through the Status setter, not on the
+        /// Set only when the crossing first enters Closed through the Status setter, including the
         /// internal change from Closing.
         /// </summary>
         private DateTime timeClosed;
@@ -232,9 +232,9 @@ namespace RenviRen.Simulation
                 // the deadline, not at it.
                 if (simulation.timer.Now > TimeToProceedToNextMode)
                 {
-                    // Set through the field, so the Status setter's alarm deadline is not
-                    // refreshed here.
-                    status = Mode.Closed;
+                    // Set through the Status setter, so the alarm deadline is stamped for
+                    // this closure.
+                    Status = Mode.Closed;
                     return;
                 }
             }
@@ -261,8 +261,8 @@ namespace RenviRen.Simulation
                     TimeToBecomeUnsafe = simulation.timer.Now.AddSeconds(simulation.RandomProvider.Next(60, 600));
                 }
 
-                // Compares against TimeToBecomeUnsafe even before any alarm has set it.
-                if (simulation.timer.Now > TimeToBecomeUnsafe && status != Mode.ClosedBroken)
+                // Compares against TimeToBecomeUnsafe only after the alarm has set it.
+                if (RaisedAlarm && simulation.timer.Now > TimeToBecomeUnsafe && status != Mode.ClosedBroken)
                 {
                     status = Mode.ClosedBroken;
                 }
