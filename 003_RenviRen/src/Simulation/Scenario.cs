@@ -179,9 +179,9 @@ namespace RenviRen.Simulation
                 try
                 {
                     // The attribute is read as a time of day. Convert.ToDateTime puts a bare time
-                    // onto today's date, so its full Ticks, not just the time, are added to the
+                    // onto today's date, so only its TimeOfDay is added to the
                     // start. This holds for every startTime and endTime conversion below.
-                    occupationLight.startTime = startDateTime + TimeSpan.FromTicks(Convert.ToDateTime(switchNode.Attributes["startTime"].Value).Ticks);
+                    occupationLight.startTime = startDateTime + TimeSpan.FromTicks(Convert.ToDateTime(switchNode.Attributes["startTime"].Value).TimeOfDay.Ticks);
                 }
                 catch (Exception err)
                 {
@@ -192,7 +192,7 @@ namespace RenviRen.Simulation
                 }
                 try
                 {
-                    occupationLight.endTime = startDateTime + TimeSpan.FromTicks(Convert.ToDateTime(switchNode.Attributes["endTime"].Value).Ticks);
+                    occupationLight.endTime = startDateTime + TimeSpan.FromTicks(Convert.ToDateTime(switchNode.Attributes["endTime"].Value).TimeOfDay.Ticks);
                 }
                 catch (Exception err)
                 {
@@ -219,7 +219,7 @@ namespace RenviRen.Simulation
                 ScenarioOccupancyLight occupationLight = new ScenarioOccupancyLight();
                 try
                 {
-                    occupationLight.startTime = startDateTime + TimeSpan.FromTicks(Convert.ToDateTime(occNode.Attributes["startTime"].Value).Ticks);
+                    occupationLight.startTime = startDateTime + TimeSpan.FromTicks(Convert.ToDateTime(occNode.Attributes["startTime"].Value).TimeOfDay.Ticks);
                 }
                 catch (Exception err)
                 {
@@ -227,7 +227,7 @@ namespace RenviRen.Simulation
                 }
                 try
                 {
-                    occupationLight.endTime = startDateTime + TimeSpan.FromTicks(Convert.ToDateTime(occNode.Attributes["endTime"].Value).Ticks);
+                    occupationLight.endTime = startDateTime + TimeSpan.FromTicks(Convert.ToDateTime(occNode.Attributes["endTime"].Value).TimeOfDay.Ticks);
                 }
                 catch (Exception err)
                 {
@@ -256,7 +256,7 @@ namespace RenviRen.Simulation
                 ScenarioEngineeringWork possession = new ScenarioEngineeringWork();
                 try
                 {
-                    possession.startTime = startDateTime + TimeSpan.FromTicks(Convert.ToDateTime(possNode.Attributes["startTime"].Value).Ticks);
+                    possession.startTime = startDateTime + TimeSpan.FromTicks(Convert.ToDateTime(possNode.Attributes["startTime"].Value).TimeOfDay.Ticks);
                 }
                 catch (Exception err)
                 {
@@ -264,7 +264,7 @@ namespace RenviRen.Simulation
                 }
                 try
                 {
-                    possession.endTime = startDateTime + TimeSpan.FromTicks(Convert.ToDateTime(possNode.Attributes["endTime"].Value).Ticks);
+                    possession.endTime = startDateTime + TimeSpan.FromTicks(Convert.ToDateTime(possNode.Attributes["endTime"].Value).TimeOfDay.Ticks);
                 }
                 catch (Exception err)
                 {
@@ -289,7 +289,7 @@ namespace RenviRen.Simulation
                 ScenarioEngineeringWork possession = new ScenarioEngineeringWork();
                 try
                 {
-                    possession.startTime = startDateTime + TimeSpan.FromTicks(Convert.ToDateTime(possNode.Attributes["startTime"].Value).Ticks);
+                    possession.startTime = startDateTime + TimeSpan.FromTicks(Convert.ToDateTime(possNode.Attributes["startTime"].Value).TimeOfDay.Ticks);
                 }
                 catch (Exception err)
                 {
@@ -297,7 +297,7 @@ namespace RenviRen.Simulation
                 }
                 try
                 {
-                    possession.endTime = startDateTime + TimeSpan.FromTicks(Convert.ToDateTime(possNode.Attributes["endTime"].Value).Ticks);
+                    possession.endTime = startDateTime + TimeSpan.FromTicks(Convert.ToDateTime(possNode.Attributes["endTime"].Value).TimeOfDay.Ticks);
                 }
                 catch (Exception err)
                 {
@@ -330,7 +330,7 @@ namespace RenviRen.Simulation
                 newConsist.speed = Convert.ToInt32(ConsNode.Attributes["speed"].Value);
                 // The spawn time is an offset from the scenario start, read the same way as the
                 // timed entries above.
-                newConsist.spawnTime = startDateTime + TimeSpan.FromTicks(Convert.ToDateTime(ConsNode.Attributes["startTime"].Value).Ticks);
+                newConsist.spawnTime = startDateTime + TimeSpan.FromTicks(Convert.ToDateTime(ConsNode.Attributes["startTime"].Value).TimeOfDay.Ticks);
                 newConsist.type = ConsNode.Attributes["type"].Value;
                 spawningConsists.Add(newConsist);
             }
