@@ -75,8 +75,8 @@ namespace RenviRen.Simulation {
                     }
                 }
                 if ((item.AsObject is Track) && (item.Protection != null)) {
-                    // Every flank item gets one decrement, including wish items, even though
-                    // ActivateFlank may have skipped throwing a wish item.
+                    // Every flank item gets one decrement, including wish items, matching the one
+                    // increment ActivateFlank gives each item whether or not it was thrown.
                     for (int index = 0; index < item.Protection.Count; index++) {
                         item.Protection[index].Item.Route--;
                     }
@@ -539,6 +539,9 @@ namespace RenviRen.Simulation {
                 else {
                     if ((!item.Item.Locked) && (item.Item.CommandedState != item.RequiredState)) {
                         ThrowRouteSwitch(route, item.Item, item.RequiredState);
+                    }
+                    else {
+                        item.Item.Route++;
                     }
                 }
             }
