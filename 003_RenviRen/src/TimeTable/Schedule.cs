@@ -968,9 +968,9 @@ namespace RenviRen.TimeTable
         {
             int extraSetting = (int)simulation.Prefs.PropertyValues["ExtraTrains"].PropertyValue;
             int numExtra = (int)Math.Round(simulation.RandomProvider.Next(192, 288) * (extraSetting / 100f));
-            for (int i = 0; i < numExtra; i++)
+            for (int i = 0; i < numExtra && table.Count > 0; i++)
             {
-                // An empty table would make this index invalid; picks that land on ORDER rows are
+                // Nothing is picked from an empty table; picks that land on ORDER rows are
                 // skipped, so fewer extras than numExtra may be made.
                 int index = simulation.RandomProvider.Next(0, table.Count);
                 if (table[index].EntryPoint != "ORDER")
