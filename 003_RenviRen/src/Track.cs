@@ -282,11 +282,14 @@ namespace RenviRen
 			get
 			{
 				System.Text.StringBuilder builder = new System.Text.StringBuilder();
-				// Throws if linksToSwitches is null, which the constructor allows; each name is
+				// Gives an empty string if linksToSwitches is null; each name is
 				// followed by a space, so a non-empty result ends in a trailing space.
-				foreach (string item in linksToSwitches)
+				if (linksToSwitches != null)
 				{
-					builder.Append(item + " ");
+					foreach (string item in linksToSwitches)
+					{
+						builder.Append(item + " ");
+					}
 				}
 				return builder.ToString();
 			}
@@ -422,8 +425,11 @@ namespace RenviRen
 				{
                     occupationChangeHandlers(this);
 				}
-				// Switch route counters drop on every deoccupation, not only the last one.
-				SwitchRouteDecrement();
+				// Switch route counters drop only on the deoccupation that empties the track.
+				if (occupation == 0)
+				{
+					SwitchRouteDecrement();
+				}
 				if (occupation == 0)
 				{
 					if (linksToSwitches != null)
@@ -808,6 +814,10 @@ namespace RenviRen
             type = (Type)info.GetValue("Type", typeof(Type));
             length = (int)info.GetValue("Length", typeof(int));
             maxSpeed = (int)info.GetValue("MaxSpeed", typeof(int));
+            storedMaxSpeed = maxSpeed;
+            flanks = new List<Switch>();
+            switches = new List<Switch>();
+            mirrors = new List<Mirror>();
             description = (string)info.GetValue("Description", typeof(string));
             // Read back as int and cast to Direction, matching the enum stored under "Direction".
             direction = (Direction)info.GetValue("Direction", typeof(int));
