@@ -80,7 +80,7 @@ namespace RenviRen.UI.Buttons {
                         case InternalState.AnnouncingState:
                             // If the signal already shows proceed, the lamp stays dark. The tick
                             // handler turns it Lit after 2 s, then Suppressed 8 s later.
-                            if (trigger.SignalAspect != Signal.VisualAspect.Proceed && trigger.SignalAspect != Signal.VisualAspect.TurnedUpProceed && trigger.SignalAspect != Signal.VisualAspect.TurnedDownProceed) {
+                            if (trigger == null || trigger.SignalAspect != Signal.VisualAspect.Proceed && trigger.SignalAspect != Signal.VisualAspect.TurnedUpProceed && trigger.SignalAspect != Signal.VisualAspect.TurnedDownProceed) {
                                 this.State = AnnounceButtonState.Announce;
                             }
                             else {
@@ -133,7 +133,7 @@ namespace RenviRen.UI.Buttons {
         }
 
         void trackTrigger_OnDeoccupy(object sender, EventArgs e) {
-            if (!trigger.IsProceed) OnStop();
+            if (trigger == null || !trigger.IsProceed) OnStop();
         }
 
         void timer_OnTick(object sender, EventArgs e) {
