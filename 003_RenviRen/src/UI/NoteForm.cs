@@ -68,14 +68,14 @@ namespace RenviRen.UI
 
         public void ReceiveAtStart(string text, DateTime time)
         {
-            // Stamped with the train's expected time, not the simulation clock. "hh" is the
-            // 12-hour format, so 14:05 shows as [02:05].
-            currentNotes.Items.Insert(0,new ListViewItem(time.ToString("[hh:mm] ") + text));
+            // Stamped with the train's expected time, not the simulation clock. "HH" is the
+            // 24-hour format, so 14:05 shows as [14:05].
+            currentNotes.Items.Insert(0,new ListViewItem(time.ToString("[HH:mm] ") + text));
         }
 
         public void Receive(string text)
         {
-            currentNotes.Items.Insert(0, new ListViewItem(simulation.timer.Now.ToString("[hh:mm] ") + text));
+            currentNotes.Items.Insert(0, new ListViewItem(simulation.timer.Now.ToString("[HH:mm] ") + text));
         }
 
         private void MoveToHistory(int index)
