@@ -1395,6 +1395,11 @@ namespace RenviRen.Vehicles
                                     lastTrackOfPlatform = allTheTrackThereIs[y];
                                     nextTrack = allTheTrackThereIs[++y];
                                 }
+                                else
+                                {
+                                    lastTrackOfPlatform = allTheTrackThereIs[y];
+                                    nextTrack = null;
+                                }
                             } while (nextTrack != null && nextTrack.Platform == plotTrack.Platform);
 
                             int leftDistance = plotTrack.Platform.DistanceSignalLeft;
@@ -2166,6 +2171,7 @@ namespace RenviRen.Vehicles
                             // track start (p.X). Moving left, it is measured from the far end
                             // (Length − p.Y).
                             distMeasure += ci.p.X;
+                            break;
                         }
                         indexOfCollision++;
                     }
@@ -2183,6 +2189,7 @@ namespace RenviRen.Vehicles
                         else
                         {
                             distMeasure += ci.track.Length - ci.p.Y;
+                            break;
                         }
                         indexOfCollision++;
                     }
@@ -2638,6 +2645,7 @@ namespace RenviRen.Vehicles
 
         internal void Kill()
         {
+            simulation.timer.OnTick -= new Common.Helpers.SimTimerTick(timer_OnTick);
             while (on.Count > 0)
             {
                 on.First.Deoccupy();
