@@ -371,9 +371,9 @@ namespace RenviRen.Vehicles
                 {
                     throw new TimeTableException("TrainIsHeavyFreight cannot be null.", TimeTableException.Type.MissingData);
                 }
-                // The third physics argument is decelerationMax; accelerationMax is read and
-                // checked but is not passed on.
-                Add(new VehiclePhysics(consistDescription, id, decelerationMax, decelerationNormal, decelerationMax, accelerationCorner, needsCatenary, frontOnly, isEMU, releaseBrak, releaseEmerBrake, isHeavy),id);
+                // The physics take the maximum acceleration first, then the normal and the maximum
+                // deceleration.
+                Add(new VehiclePhysics(consistDescription, id, accelerationMax, decelerationNormal, decelerationMax, accelerationCorner, needsCatenary, frontOnly, isEMU, releaseBrak, releaseEmerBrake, isHeavy),id);
             }
         }
 
