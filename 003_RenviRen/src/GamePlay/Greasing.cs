@@ -154,7 +154,7 @@ namespace RenviRen.GamePlay
             for (int i = 0; i < tours.Count; i++)
             {
                 GreasingTour t = tours[i];
-                if ((object)t.Current.Sw == (object)(sender as Switch) && t.HasNext())
+                if (t.Current.Sw == (sender as Switch) && t.HasNext())
                 {
                     {
                         t.Next();
@@ -164,7 +164,7 @@ namespace RenviRen.GamePlay
                         t.WalkingTimeTarget = simulation.timer.Now.AddSeconds(simulation.RandomProvider.Next(t.Current.Time * 60 - 15, t.Current.Time * 60 + 15));
                     }
                 }
-                else if ((object)t.Current.Sw == (object)(sender as Switch) && t.Active && t.WalkingTimeTarget == DateTime.MaxValue)
+                else if (t.Current.Sw == (sender as Switch) && t.Active && t.WalkingTimeTarget == DateTime.MaxValue)
                 {
                     t.Active = false;
                     t.CallTimeTarget = DateTime.MaxValue;
