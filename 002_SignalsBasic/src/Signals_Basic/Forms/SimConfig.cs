@@ -289,8 +289,8 @@ namespace Signals_Basic.Forms
 							weatherBar.Value = Difficult_Weather;
 							chanceDelaysBar.Value = Difficult_Delays;
 							shortDelayBar.Value = Difficult_DelaySmall;
-							mediumDelayBar.Value = Difficult_DelaySmall;
-							longDelayBar.Value = Difficult_DelaySmall;
+							mediumDelayBar.Value = Difficult_DelayMedium;
+							longDelayBar.Value = Difficult_DelayLarge;
 							HinderCustomCheck = false;
 							difficultyCombo.SelectedIndex = (int)level;
 							break;
