@@ -84,13 +84,13 @@ namespace RenviRen.UI
         {
 
             //Route Set
-            salaryValueTable.Add(SalaryValues.RouteSet, 5);
+            salaryValueTable.Add(SalaryValues.RouteSet, RouteSet);
 
             // Route Incorrectly Set / Cancelled
             salaryValueTable.Add(SalaryValues.RouteRevoked, RouteRevoked);
 
             // Answer Phone
-            salaryValueTable.Add(SalaryValues.AnsweringPhone, 1);
+            salaryValueTable.Add(SalaryValues.AnsweringPhone, AnsweringPhone);
 
             salaryValueTable.Add(SalaryValues.ApprovedEngWorks, ApprovedEngWorks);
             salaryValueTable.Add(SalaryValues.DirectionNotTurned, DirectionNotTurned);
@@ -117,7 +117,7 @@ namespace RenviRen.UI
         {
             int incr = (int)salaryValueTable[value];
 
-            updates.Add(new SalaryItem(Simulation.timer.Now, value, (int)salaryValueTable[value], CurrentSalary + incr));
+            updates.Add(new SalaryItem(Simulation.timer.Now, value, incr, CurrentSalary + incr));
             
             // Goes through the property so listeners are told of the new total, but a zero change
             // raises no event.
