@@ -134,8 +134,7 @@ namespace Common.Wrappers
             }
         }
         /// <summary>
-        /// Writes the volume field, not vol; every caller passes volume, so both are the same
-        /// today. Only buffers in toDispose and userDispose change; new buffers pick up the current
+        /// Only buffers in toDispose and userDispose change; new buffers pick up the current
         /// volume when played.
         /// </summary>
         private void SetVolumeCurrentlyPlaying(int vol)
@@ -145,13 +144,13 @@ namespace Common.Wrappers
                 foreach (SecondaryBuffer b in toDispose)
                 {
                     if (!b.Disposed)
-                        b.Volume = volume;
+                        b.Volume = vol;
                 }
             }
             foreach (UserDispose ud in userDispose)
             {
                 if (!ud.buffer.Disposed)
-                    ud.buffer.Volume = volume;
+                    ud.buffer.Volume = vol;
             }
         }
         public static Dictionary<string, Guid> EnumerateDevices()
