@@ -69,8 +69,8 @@ namespace Signals_Basic.Forms
 
         private void textBox1_KeyDown(object sender, KeyEventArgs e)
         {
-            // Key value 13 is Enter. The whole box text is run as a single command.
-            if (e.KeyValue == 13)
+            // The whole box text is run as a single command.
+            if (e.KeyCode == Keys.Enter)
             {
                 ProcessLine();
                 e.SuppressKeyPress = true;
