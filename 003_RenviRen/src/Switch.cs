@@ -296,7 +296,7 @@ namespace RenviRen
                 // call runs.
                 Object[] data = new Object[] { value, this.SuppressSound };
                 SwitchDelay temp = new SwitchDelay(DelayState);
-                DelayedDelegate final = new DelayedDelegate((Delegate)temp, data, simulation.timer.Now.AddMilliseconds(random.Range(loMillis, hiMillis)), this);
+                DelayedDelegate final = new DelayedDelegate(temp, data, simulation.timer.Now.AddMilliseconds(random.Range(loMillis, hiMillis)), this);
                 simulation.delayedDelegates.Add(final);
 
                 this.SuppressSound = oldSuppress;

@@ -172,7 +172,7 @@ namespace RenviRen.GamePlay
             {
                 // For example, a period of 187 gives ceil(480 / 187) = 3 works, one per 187-minute
                 // slot.
-                int numberofworks = (int)Math.Ceiling((double)(HOURSTOSCHEDULE * 60) / period);                 //8 hours worth of works
+                int numberofworks = (int)Math.Ceiling(HOURSTOSCHEDULE * 60 / period);                 //8 hours worth of works
                 for (int i = 0; i < numberofworks; i++)
                 {
                     // Whole-minute offset within the slot, from 0 to period - 1.

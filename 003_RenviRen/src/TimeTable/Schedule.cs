@@ -846,7 +846,7 @@ namespace RenviRen.TimeTable
 
                 try
                 {
-                    if (!reader.IsDBNull(reader.GetOrdinal("TrainPhysicsModelID"))) item.TrainModel = (int)reader.GetInt32(reader.GetOrdinal("TrainPhysicsModelID"));
+                    if (!reader.IsDBNull(reader.GetOrdinal("TrainPhysicsModelID"))) item.TrainModel = reader.GetInt32(reader.GetOrdinal("TrainPhysicsModelID"));
                     else throw new TimeTableException("Index " + ID + ": TrainPhysicsModelID cannot have a null value.", TimeTableException.Type.MissingData);
                 }
                 catch (IndexOutOfRangeException)

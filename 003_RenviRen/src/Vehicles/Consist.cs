@@ -1698,7 +1698,7 @@ namespace RenviRen.Vehicles
                         }
                     }
 
-                    Distance += Speed * (double)Interval;
+                    Distance += Speed * Interval;
                     Track t2 = on.Peek();
                      
                     // The front has run past the end of the occupied tracks, so tracks are moved
@@ -3288,11 +3288,11 @@ namespace RenviRen.Vehicles
                     {
                         // While overspeeding, emergency braking uses three times the maximum
                         // deceleration.
-                        Speed -= (Physics.MaxDeceleration * 3) * (double)interval;
+                        Speed -= (Physics.MaxDeceleration * 3) * interval;
                     }
                     else
                     {
-                        Speed -= (Physics.MaxDeceleration) * (double)interval;
+                        Speed -= (Physics.MaxDeceleration) * interval;
                     }
                 }
                 else
@@ -3422,7 +3422,7 @@ namespace RenviRen.Vehicles
             {
                 // Acceleration is added, but never past the target speed. The result is clamped at
                 // zero because powerless coasting supplies a negative acceleration.
-                Speed = Speed + (acceleration * (double)interval) > targetSpeed ? targetSpeed : Speed + (acceleration * (double)interval);
+                Speed = Speed + (acceleration * interval) > targetSpeed ? targetSpeed : Speed + (acceleration * interval);
                 if (Speed < 0.0D)
                 {
                     Speed = 0.0D;
@@ -3443,7 +3443,7 @@ namespace RenviRen.Vehicles
                 }
                 else
                 {
-                    Speed -= (Physics.MaxDeceleration) * (double)interval;
+                    Speed -= (Physics.MaxDeceleration) * interval;
                     ConsistMode = Mode.EmergencyBraking;
                     if (simulation.Console != null)
                     {
