@@ -1795,7 +1795,7 @@ namespace RenviRen.Simulation {
             Size size_sg = Size.Empty;
             foreach (List<string> p in parsed_s) {
                 // Column 8 is "1" for direct-acting at distant; anything else means false.
-                bool IsDirectActingAtDistant = (p[8].Trim() == "1") ? true : false;
+                bool IsDirectActingAtDistant = p[8].Trim() == "1";
                 Signal sg = new Signal(Convert.ToInt32(p[0]),
                                         new Point(Convert.ToInt32(p[1]), Convert.ToInt32(p[2])),
                                         (Signal.SignalType)Convert.ToInt32(p[3]),

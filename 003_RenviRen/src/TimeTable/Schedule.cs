@@ -1362,7 +1362,7 @@ namespace RenviRen.TimeTable
             {
                 if (!item.Stale)
                 {
-                    val = ((item.Train_ID == ID_A || (item.CoupleWith == ID_A && item.Train_ID == ID_A) || item.CoupleWith == ID_B) ? true : false);
+                    val = (item.Train_ID == ID_A || (item.CoupleWith == ID_A && item.Train_ID == ID_A) || item.CoupleWith == ID_B);
                     if (val)
                         break;
                 }

@@ -109,7 +109,7 @@ namespace RenviRen.Vehicles
                 int list_pos = profile.FindIndex(find_pos.Match);
                 // Names act as keys. A second add under an existing name is ignored, even if its
                 // distance or speed differs, so items must be cleared to be updated.
-                bool exists = (profile.FindIndex(find_name.Match) == -1) ? false : true;
+                bool exists = profile.FindIndex(find_name.Match) != -1;
 
                 if (!exists)
                 {
@@ -129,7 +129,7 @@ namespace RenviRen.Vehicles
                 FindName find_name = new FindName(name);
 
                 int list_pos = profile.FindIndex(find_pos.Match);
-                bool exists = (profile.FindIndex(find_name.Match) == -1) ? false : true;
+                bool exists = profile.FindIndex(find_name.Match) != -1;
 
                 if (!exists)
                 {
