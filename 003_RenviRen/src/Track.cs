@@ -416,22 +416,19 @@ namespace RenviRen
 		{
 			if (occupation > 0)
 			{
-                bool firstOccupation = false;
+                bool emptiesTrack = false;
                 // The check runs before the decrement, so it is true exactly when this call
                 // empties the track.
-                if (occupation == 1) { firstOccupation = true; }
+                if (occupation == 1) { emptiesTrack = true; }
 				occupation--;
 				if (occupationChangeHandlers != null)
 				{
                     occupationChangeHandlers(this);
 				}
-				// Switch route counters drop only on the deoccupation that empties the track.
 				if (occupation == 0)
 				{
+					// Switch route counters drop only on the deoccupation that empties the track.
 					SwitchRouteDecrement();
-				}
-				if (occupation == 0)
-				{
 					if (linksToSwitches != null)
 					{
 						foreach (string item in this.linksToSwitches)
@@ -443,7 +440,7 @@ namespace RenviRen
 						}
 					}
 
-                    if (firstOccupation)
+                    if (emptiesTrack)
                     {
                         // Only a deoccupation that empties the track releases one route claim;
                         // partial deoccupations leave RouteCount alone.

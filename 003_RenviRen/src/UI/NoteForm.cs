@@ -10,7 +10,7 @@ namespace RenviRen.UI
     public partial class NoteForm : Form
     {
         private Sim simulation;
-        private bool BringToFrontOnStart = false;
+        private bool broughtToFront = false;
 
         public NoteForm(Sim simulation, Form parent)
         {
@@ -49,7 +49,7 @@ namespace RenviRen.UI
 
             // The flag is false only for the first pushed item, so the greeting is written once.
             // Every note is inserted at the top, so later delays stack above it.
-            if (!BringToFrontOnStart)
+            if (!broughtToFront)
             {
                 Receive(simulation.Loc.Get(73,"here are your delays and deviations of the timetable! Good luck!"));
             }
@@ -58,9 +58,9 @@ namespace RenviRen.UI
 
             // The window is shown and raised only after the first delay, so later pushes never
             // pull it back to the front.
-            if (!BringToFrontOnStart)
+            if (!broughtToFront)
             {
-                BringToFrontOnStart = true;
+                broughtToFront = true;
                 base.Show();
                 this.BringToFront();
             }

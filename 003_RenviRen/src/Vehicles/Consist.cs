@@ -2215,14 +2215,14 @@ namespace RenviRen.Vehicles
             // A turned-down proceed aspect counts as 30 km/h, as on-sight running.
             int targetSpeed = s.IsProceed ?
                 (s.SignalAspect == Signal.VisualAspect.TurnedDownProceed ? 30 : s.TargetSpeed) : 0;
-            bool notInWrongDirectionOrCannot = false;
+            bool routeLeadsElsewhere = false;
             if (s.HeadedTowards != null)
             {
-                notInWrongDirectionOrCannot = (s.HeadedTowards.Length > 0) && (this.HeadedTowards != s.HeadedTowards);
+                routeLeadsElsewhere = (s.HeadedTowards.Length > 0) && (this.HeadedTowards != s.HeadedTowards);
             }
             // A stop, or a route toward another destination, cuts the visibility to the signal's
             // distance. The later scans for consists and markers then ignore anything beyond it.
-            if (targetSpeed == 0 || (notInWrongDirectionOrCannot && TrainContinuesInWrongDirection == false))
+            if (targetSpeed == 0 || (routeLeadsElsewhere && TrainContinuesInWrongDirection == false))
             {
                 if (currentVisibility > signalObserved.distance)
                 {
