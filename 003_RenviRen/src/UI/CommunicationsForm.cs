@@ -289,15 +289,15 @@ namespace RenviRen.UI
 
   public void AddButton(string name, int nextState, CommConversation conversation)
   {
-   GetButton(name, nextState, conversation, null);
+   AddCommButton(name, nextState, conversation, null);
   }
 
   public void AddButtonWithTag(string buttonID, int nextState, CommConversation conversation, string tag)
   {
-   GetButton(buttonID, nextState, conversation, tag);
+   AddCommButton(buttonID, nextState, conversation, tag);
   }
 
-  private void GetButton(string buttonID, int nextState, CommConversation conversation, string tag)
+  private void AddCommButton(string buttonID, int nextState, CommConversation conversation, string tag)
   {
    CommButton button = new CommButton();
 
@@ -309,7 +309,6 @@ namespace RenviRen.UI
    button.BackColor = SystemColors.ButtonFace;
 
    Graphics gr = Graphics.FromHwndInternal(button.Handle);
-   StringFormat strFormat = new StringFormat();
    button.AutoEllipsis = false;
    button.AutoSize = true;
    button.TextAlign = ContentAlignment.MiddleLeft;
