@@ -2497,31 +2497,31 @@ namespace RenviRen.Vehicles
 
                 double autosignsProjectedTotal = totalProjection;
 
-                ConsistQueue alllocation = new ConsistQueue();
-                alllocation.Enqueue(On);
-                alllocation.Enqueue(Ahead);
+                ConsistQueue tracksOnAndAhead = new ConsistQueue();
+                tracksOnAndAhead.Enqueue(On);
+                tracksOnAndAhead.Enqueue(Ahead);
 
                 // For each track from the front onward, the lowest line speed up to the next
                 // signal or section head is taken as that track's limit.
-                for (int uxy = On.IndexOf(On.Last); uxy < alllocation.Count; uxy++)
+                for (int trackIndex = On.IndexOf(On.Last); trackIndex < tracksOnAndAhead.Count; trackIndex++)
                 {
                     Track track;
-                    track = alllocation[uxy];
+                    track = tracksOnAndAhead[trackIndex];
 
-                    double sped = track.MaxSpeed / 3.6;
+                    double lowestSpeed = track.MaxSpeed / 3.6;
 
 
-                    if (uxy > On.IndexOf(On.Last))
+                    if (trackIndex > On.IndexOf(On.Last))
                     {
                         autosignsProjectedTotal += track.Length;
                     }
                     Signal s = null;
-                    for (int tf = uxy; tf < alllocation.Count; tf++)
+                    for (int aheadIndex = trackIndex; aheadIndex < tracksOnAndAhead.Count; aheadIndex++)
                     {
-                        Track trackX = alllocation[tf];
-                        if (trackX.MaxSpeed / 3.6 < sped)
+                        Track trackX = tracksOnAndAhead[aheadIndex];
+                        if (trackX.MaxSpeed / 3.6 < lowestSpeed)
                         {
-                            sped = trackX.MaxSpeed / 3.6;
+                            lowestSpeed = trackX.MaxSpeed / 3.6;
                         }
                         s = (CurrentDirection == Direction.Left) ? trackX.LeftSignal : trackX.RightSignal;
                         if (s != null)
@@ -2551,9 +2551,9 @@ namespace RenviRen.Vehicles
 
                     // Limits at or below the current signal speed enter the braking profile. A
                     // higher limit grants acceleration authority instead.
-                    if (sped <= CurrentSignalSpeed)
+                    if (lowestSpeed <= CurrentSignalSpeed)
                     {
-                        profile.Add(autosignsProjectedTotal, sped * 3.6, track.Description);
+                        profile.Add(autosignsProjectedTotal, lowestSpeed * 3.6, track.Description);
                     }
                     else
                     {
