@@ -87,7 +87,7 @@ namespace RenviRen
 		public string[] linkstoMirrors;
 		private string headedTowardsRight;
 		private string headedTowardsLeft;
-		private bool wongLineWorkingIsActive=false;
+		private bool wrongLineWorkingIsActive=false;
 		public string blockLeft = "";
 		public string blockRight = "";
 		/// <summary>
@@ -306,7 +306,7 @@ namespace RenviRen
 		/// <summary>
 		/// Whether the working is currently set as wrong line to this track or not.
 		/// </summary>
-		public bool WrongLineWorkingIsActive { get { return wongLineWorkingIsActive; } set { wongLineWorkingIsActive = value; } }
+		public bool WrongLineWorkingIsActive { get { return wrongLineWorkingIsActive; } set { wrongLineWorkingIsActive = value; } }
 
 		#endregion
 		#region Constructors
@@ -358,7 +358,7 @@ namespace RenviRen
 		/// <summary>
 		/// Add a flank switch, used by solvers to register flanked switches
 		/// </summary>
-		public void AddFlankwitch(Switch flank)
+		public void AddFlankSwitch(Switch flank)
 		{
 			if (!flanks.Contains(flank))
 			{
@@ -369,7 +369,7 @@ namespace RenviRen
 		/// Add an array of flank switches, the signalling solver might find a crosover to consist of two tracks flanked by the same switche, in which case it will call this method
 		/// </summary>
 		/// <param name="flanks">The array of flank switches</param>
-		public void AddFlankwitch(Switch[] flanks)
+		public void AddFlankSwitch(Switch[] flanks)
 		{
 			foreach (Switch item in flanks)
 			{

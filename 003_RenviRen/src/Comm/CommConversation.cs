@@ -24,7 +24,7 @@ namespace RenviRen.Comm
 
         string id = null;
         object tag = null;
-        bool callingOutq;
+        bool callingOut;
         string startPointName = null;
         bool Success = false;
 
@@ -54,8 +54,8 @@ namespace RenviRen.Comm
         }
 
         public bool CallingOut {
-            get { return callingOutq; }
-            set { callingOutq = value; }
+            get { return callingOut; }
+            set { callingOut = value; }
         }
 
         public string Channel { get; set; }

@@ -268,8 +268,8 @@ namespace RenviRen.Routes
         }
         private void loadFromXmlDoc(XmlDocument doc)
         {
-            XmlNodeList ass = doc.GetElementsByTagName("Route");
-            foreach (XmlNode x in ass)
+            XmlNodeList routeNodes = doc.GetElementsByTagName("Route");
+            foreach (XmlNode x in routeNodes)
             {
                 Route r = new Route();
                 r.StartSignal = simulation.SignalByNumber(Convert.ToInt32(x.Attributes["StartSignalNumber"].Value));
@@ -293,8 +293,8 @@ namespace RenviRen.Routes
                     r.ChainedName = x.Attributes["ChainedTo"].Value;
                 }
 
-                XmlNodeList rrr = x.ChildNodes;
-                foreach (XmlNode route in rrr)
+                XmlNodeList itemNodes = x.ChildNodes;
+                foreach (XmlNode route in itemNodes)
                 {
                     // Every child element needs a "Type" attribute; otherwise this throws.
                     if (route.Attributes["Type"].Value == "Switch")

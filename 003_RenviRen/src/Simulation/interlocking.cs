@@ -198,7 +198,7 @@ namespace RenviRen.Simulation {
                     item.AsTrack.route = route;
 
                     if (item.Protection != null) {
-                        item.AsTrack.AddFlankwitch(item.Protection.Switches);
+                        item.AsTrack.AddFlankSwitch(item.Protection.Switches);
 
                         object[] oThrow = {route, item.Protection};
                         ActivateFl thFl = ActivateFlank;

@@ -25,18 +25,18 @@ namespace RenviRen.UI
         private void schedule_PushToNoteForm(TimeTableItem item, TimeTableItem followingOnitem)
         {
             string Result = item.Train_Type + " " + item.Train_ID + " ";
-            string Electrict;
+            string traction;
             if(simulation.consistList.ConsistPhysics(item.TrainModel).NeedsCatenary)
             {
                 if(simulation.consistList.ConsistPhysics(item.TrainModel).HasFrontPantoOnly)
-                    Electrict = "E";
+                    traction = "E";
                 else
-                    Electrict = "ET";
+                    traction = "ET";
             }
             else
-                Electrict = "D";
+                traction = "D";
 
-            Result += Electrict;
+            Result += traction;
 
             if(item.FAC)
                 Result += " FAC";
