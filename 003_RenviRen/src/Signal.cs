@@ -841,10 +841,10 @@ namespace RenviRen
             string x = labelOrientation.ToString() + "_X";
             string y = labelOrientation.ToString() + "_Y";
             string param = dangerLabelTree.GetString("Signal", x);
-            int clsx = Convert.ToInt32(param);
+            int offsetX = Convert.ToInt32(param);
             string param2 = dangerLabelTree.GetString("Signal", y);
-            int clsy = Convert.ToInt32(param2);
-            return new Point(clsx + this.Location.X, clsy + this.Location.Y);
+            int offsetY = Convert.ToInt32(param2);
+            return new Point(offsetX + this.Location.X, offsetY + this.Location.Y);
         }
     }
 }

@@ -1508,17 +1508,17 @@ namespace RenviRen.Simulation {
 
         private void LoadTimeTableFromDisk(string path) {
             string ConnectionString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + path + ";";
-            DBXFer ht = null;
+            DBXFer transfer = null;
             try {
-                ht = new DBXFer(ConnectionString);
+                transfer = new DBXFer(ConnectionString);
             } catch (Exception) {
                 MessageBox.Show("There was a problem connecting to the timetable, using connection string: \r\n\r\n" + ConnectionString, "Timetable Loading Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 // Application.Exit does not stop this method, so the following steps still run
-                // with ht possibly null.
+                // with transfer possibly null.
                 Application.Exit();
             }
             try {
-                consistList.LoadConsistPhysics(ht);
+                consistList.LoadConsistPhysics(transfer);
             }
             catch (TimeTableException Ex12) {
                 MessageBox.Show(Ex12.Message, "Physics Loading Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1529,7 +1529,7 @@ namespace RenviRen.Simulation {
             }
 
             try {
-                schedule = new Schedule(ht, this, prefs);
+                schedule = new Schedule(transfer, this, prefs);
             }
             catch (TimeTableException Ex) {
                 MessageBox.Show(Ex.Message, "TimeTable Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1538,8 +1538,8 @@ namespace RenviRen.Simulation {
                 MessageBox.Show(Ex2.ToString(), "TimeTable Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Application.Exit();
             }
-            if (ht != null) {
-                ht.Dispose();
+            if (transfer != null) {
+                transfer.Dispose();
             }
         }
         #endregion
@@ -1677,26 +1677,26 @@ namespace RenviRen.Simulation {
                 List<List<string>> parsed = Parser.ParseCommaSeparatedResource(rmPanel.GetObject("switchkeys") as string);
                 Size size_sw = Size.Empty;
                 foreach (List<string> p in parsed) {
-                    SwitchKey skgen = new SwitchKey(Convert.ToInt32(p[1]),
+                    SwitchKey switchKey = new SwitchKey(Convert.ToInt32(p[1]),
                                                     Convert.ToInt32(p[2]),
                                                     p[4].Trim('"'),
                                                     p[5].Trim('"'),
                                                     new Point(Convert.ToInt32(p[6]), Convert.ToInt32(p[7])));
-                    skgen.onChange += new OnChange(sk_onChange);
-                    skgen.panel = this.panel;
-                    switchKeys.Add(skgen);
+                    switchKey.onChange += new OnChange(sk_onChange);
+                    switchKey.panel = this.panel;
+                    switchKeys.Add(switchKey);
 
                     {
                         // The hit box size comes from the first item's image and is applied to all
                         // items of that kind, which assumes one sprite size per kind.
                         if (size_sw.IsEmpty) {
-                            object[] o ={"SwitchKey", skgen.State.ToString(),"NoDanger"};
+                            object[] o ={"SwitchKey", switchKey.State.ToString(),"NoDanger"};
                             Bitmap bmpo = rmSystem.GetObject(switchKeyTree.GetString(o)) as Bitmap;
                             size_sw = bmpo.Size;
                             bmpo.Dispose();
                         }
-                        Rectangle HitRect = new Rectangle(skgen.Location, size_sw);
-                        hitpoints.Add(HitRect, skgen);
+                        Rectangle HitRect = new Rectangle(switchKey.Location, size_sw);
+                        hitpoints.Add(HitRect, switchKey);
                     }
                 }
             } catch (Exception e) {
@@ -1814,10 +1814,10 @@ namespace RenviRen.Simulation {
                 }
                 sg.IsPermissive = Convert.ToBoolean(Convert.ToInt32(p[10]));
                 if (sg.IsPermissive) {
-                    char[] split_underroll = {'_'};
+                    char[] underscore = {'_'};
                     // Permissive tracks are kept as names because tracks are created after
                     // signals; LinkPermissiveTracksToSignals must run after CreateTracks.
-                    string[] pTracks = p[11].Trim('"').Split(split_underroll);
+                    string[] pTracks = p[11].Trim('"').Split(underscore);
                     permissiveTrackData.Add(sg, pTracks);
                 }
                 sg.OnPress += new OnPress(signal_OnPress);
@@ -1955,8 +1955,8 @@ namespace RenviRen.Simulation {
                 // convert the sendbutton switchKeyLinks strings into a string array, and then into a switchkey array.
 
                 string scheduleAsString = (p[2].Trim(r));
-                char[] underContor ={ '_' };
-                string[] scheduleSwitchKeys = scheduleAsString.Split(underContor);
+                char[] underscore ={ '_' };
+                string[] scheduleSwitchKeys = scheduleAsString.Split(underscore);
                 SendButton sb = new SendButton(new Point(Convert.ToInt32(p[0]), Convert.ToInt32(p[1])),
                                                 scheduleSwitchKeys,
                                                 rmSystem,

@@ -263,10 +263,10 @@ namespace RenviRen.Vehicles
             canvas.Invalidate();
         }
 
-        private Point Offset(Point point, int p, int p_3)
+        private Point Offset(Point point, int dx, int dy)
         {
             Point pt = new Point(point.X, point.Y);
-            pt.Offset(p, p_3);
+            pt.Offset(dx, dy);
             return pt;
         }
 

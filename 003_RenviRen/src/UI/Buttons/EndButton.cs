@@ -312,10 +312,10 @@ namespace RenviRen.UI.Buttons
             string x = LabelOrientation.ToString() + "_X";
             string y = LabelOrientation.ToString() + "_Y";
             string param = dangerLabelTree.GetString("EndButton", x);
-            int clsx = Convert.ToInt32(param);
+            int offsetX = Convert.ToInt32(param);
             string param2 = dangerLabelTree.GetString("EndButton", y);
-            int clsy = Convert.ToInt32(param2);
-            return new Point(clsx + this.Location.X, clsy + this.Location.Y);
+            int offsetY = Convert.ToInt32(param2);
+            return new Point(offsetX + this.Location.X, offsetY + this.Location.Y);
         }
         /// <summary>
         /// Always reads the Down keys of the EndButtonHook section, which matches the hook's fixed
@@ -324,10 +324,10 @@ namespace RenviRen.UI.Buttons
         internal Point HookLocation(XMLTree dangerLabelTree)
         {
             string param = dangerLabelTree.GetString("EndButtonHook", "Down_X");
-            int clsx = Convert.ToInt32(param);
+            int offsetX = Convert.ToInt32(param);
             string param2 = dangerLabelTree.GetString("EndButtonHook", "Down_Y");
-            int clsy = Convert.ToInt32(param2);
-            return new Point(clsx + this.Location.X, clsy + this.Location.Y);
+            int offsetY = Convert.ToInt32(param2);
+            return new Point(offsetX + this.Location.X, offsetY + this.Location.Y);
         }
     }
 }
