@@ -3443,7 +3443,7 @@ namespace RenviRen.Simulation {
             Track foundTrack = null;
             int errors = 0;
             do {
-                // Same exclusive bound: the last track is never chosen. After 100 non-Normal picks
+                // Same exclusive bound: the last track is never chosen. After 100 non-Boundary picks
                 // this gives up and returns null.
                 Track t = tracks[rand.Next(0, tracks.Count - 1)];
                 if (t.TrackType == Track.Type.Boundary) {
@@ -3544,7 +3544,7 @@ namespace RenviRen.Simulation {
             while (idc.MoveNext()) {
                 c = (Consist)idc.Value;
                 // A candidate is at a standstill with no emergency brake, has its last track of
-                // Normal type and is leaving towards the named neighbour.
+                // Boundary type and is leaving towards the named neighbour.
                 if (c.Speed == 0 && !c.EmergencyBrakeTriggered && c.On.Last.TrackType == Track.Type.Boundary && c.ExitFullName == neighbour) {
                     candidates.Add(c);
                 }
