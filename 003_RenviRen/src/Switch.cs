@@ -295,8 +295,7 @@ namespace RenviRen
                 // The suppression flag is captured now, because it is restored before the delayed
                 // call runs.
                 Object[] data = new Object[] { value, this.SuppressSound };
-                SwitchDelay temp = new SwitchDelay(DelayState);
-                DelayedDelegate final = new DelayedDelegate(temp, data, simulation.timer.Now.AddMilliseconds(random.Range(loMillis, hiMillis)), this);
+                DelayedDelegate final = new DelayedDelegate(new SwitchDelay(DelayState), data, simulation.timer.Now.AddMilliseconds(random.Range(loMillis, hiMillis)), this);
                 simulation.delayedDelegates.Add(final);
 
                 this.SuppressSound = oldSuppress;
@@ -351,9 +350,7 @@ namespace RenviRen
             {
                 // True whenever the physical position differs from the command, including while
                 // the switch is moving.
-                bool disparity = !(commandedState == stateRealLife);
-
-                return disparity;
+                return commandedState != stateRealLife;
 
             }
 
