@@ -266,14 +266,12 @@ namespace RenviRen
 					{
 						leftLight = SectionLightState.Off;
 						onDirectionLeftChange(new System.EventArgs());
-						b = true;
 					}
 
 					if (rightLight == SectionLightState.On && oldDirection == Direction.Right && directionFlag != oldDirection)
 					{
 						rightLight = SectionLightState.Off;
 						onDirectionRightChange(new System.EventArgs());
-						b = true;
 					}
 				}
 				// A Master section accepts a new direction only while unlocked, except that
