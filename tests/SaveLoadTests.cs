@@ -1,8 +1,11 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using RenviRen;
 using RenviRen.Simulation;
 using RenviRen.UI.Buttons;
@@ -61,6 +64,21 @@ namespace Tests
             finally
             {
                 Box.Close(main);
+                File.Delete(file);
+            }
+
+            // A file that holds anything but a game is refused before what it holds is made.
+            using (FileStream other = File.Create(file))
+                new BinaryFormatter().Serialize(other, new ArrayList());
+            main = Box.NewMain();
+            try
+            {
+                Exception refused = Assert.Throws<TargetInvocationException>(() => Box.Call(main, "DeserializeFromFile", file));
+                Assert.IsType<SerializationException>(refused.InnerException);
+            }
+            finally
+            {
+                main.Dispose();
                 File.Delete(file);
             }
         }

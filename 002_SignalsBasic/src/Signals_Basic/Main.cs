@@ -470,11 +470,27 @@ namespace Signals_Basic
         Sim DeserializeFromFile(String filename)
         {
             IFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new SavedGameBinder();
             Stream stream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.None);
             Sim loadedObj = (Sim)formatter.Deserialize(stream);
             stream.Flush();
             stream.Close();
             return loadedObj;
+        }
+
+        /// <summary>
+        /// Lets a saved game make only the simulator's own types and the points they hold; any
+        /// other type that a file names is refused before it is made.
+        /// </summary>
+        private class SavedGameBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = typeName == typeof(Point).FullName ? typeof(Point) : typeof(Sim).Assembly.GetType(typeName);
+                if (type == null)
+                    throw new SerializationException("A saved game cannot hold " + typeName + ".");
+                return type;
+            }
         }
 
         private void saveToolStripMenuItem_Click(object sender, EventArgs e)
