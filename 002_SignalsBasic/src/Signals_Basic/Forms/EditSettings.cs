@@ -602,8 +602,8 @@ namespace Signals_Basic.Forms {
 			{
 				//no devices found
 				soundDevices.Items.Add(" -- Sound Devices Not Found -- ");
-				// With no devices, sounds is null; the mute, volume and test handlers check for
-				// this.
+				// With no devices, sounds is null; the mute, volume, test and device handlers
+				// check for this.
 				sounds = null;
 			}
 			
@@ -691,9 +691,10 @@ namespace Signals_Basic.Forms {
 		private void soundDevices_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			// Rebuilds the SoundManager for the chosen device. It is skipped while loading, so
-			// filling the list in InitSound does not dispose and recreate it. The device id is
-			// found by display name, so if two devices share a name the first one wins.
-			if(!loading)
+			// filling the list in InitSound does not dispose and recreate it, and when no device
+			// was found, as there is no manager then. The device id is found by display name, so
+			// if two devices share a name the first one wins.
+			if(!loading && sounds != null)
 			{
 				sounds.Dispose();
 				string device = (string)soundDevices.Items[soundDevices.SelectedIndex];
