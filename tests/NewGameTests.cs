@@ -1,8 +1,12 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using RenviRen.Vehicles;
 using RenviRen;
 using RenviRen.Routes;
 using RenviRen.Simulation;
+using RenviRen.TimeTable;
 using RenviRen.UI.Buttons;
 using Signals_Basic;
 using Xunit;
@@ -63,10 +67,67 @@ namespace Tests
                 Assert.Equal(0.9, railcar.MaxAcceleration);
                 Assert.Equal(1.2, railcar.MaxDeceleration);
                 Consist train = null;
+                int stopsAndStarts = 0;
+                sim.onConsistSpeedChange += c => { if (c == train) stopsAndStarts++; };
                 Assert.True(Box.RunUntil(sim, 8, () => (train = sim.consistList.Consists.Values.Cast<Consist>().FirstOrDefault(c => c.SpawnTrack.Description == "SPAWN_HAVERDAM_0")) != null));
+                // Each track the train stands on reports the span it covers there.
+                Assert.True(Box.RunUntil(sim, 8, () => train.On.Count >= 2));
+                for (int i = 0; i < train.On.Count; i++)
+                    Assert.Contains(new Collision(train.On.Peek(i), sim.consistList.Consists, null).Boundaries, b => b.consist == train);
                 Assert.True(Box.RunUntil(sim, 8, () => train.On.Last.Description == "P1" && train.Speed == 0));
+                // The stop at the platform, passed on once by the timetable and once by the simulation.
+                Assert.Equal(2, stopsAndStarts);
                 Assert.True(Box.RunUntil(sim, 3, () => sim.salary.CurrentSalary > 5));
                 Assert.True(Box.RunUntil(sim, 8, () => sim.consistList.Consists.Values.Cast<Consist>().Any(c => c.SpawnTrack.Description == "SPAWN_OOSTVEEN_0")));
+            }
+            finally
+            {
+                Box.Close(main);
+            }
+        }
+
+        [Fact]
+        public void StopsAreDatedFromTheEntryAndStayWithTheirOwnRun()
+        {
+            Main main = Box.NewGame();
+            Sim sim = Box.SimOf(main);
+            try
+            {
+                TimeTableItem late = new TimeTableItem(sim);
+                late.TrainModel = 1;
+                late.EntryPoint_time = new DateTime(1965, 7, 14, 23, 50, 0);
+                Box.Call(late, "ParsePlatformStop", "Lodelo,1,00:05,00:07");
+                Assert.Equal(new DateTime(1965, 7, 15, 0, 5, 0), late.PlatformStops[0].Arrive);
+                Assert.Equal(new DateTime(1965, 7, 15, 0, 7, 0), late.PlatformStops[0].Depart);
+
+                // A delayed entry past its stop's time keeps the stop on its own day.
+                TimeTableItem delayed = new TimeTableItem(sim);
+                delayed.TrainModel = 1;
+                delayed.EntryPoint_time = new DateTime(1965, 7, 14, 12, 25, 0);
+                Box.Call(delayed, "ParsePlatformStop", "Lodelo,1,12:10,12:12");
+                Assert.Equal(new DateTime(1965, 7, 14, 12, 10, 0), delayed.PlatformStops[0].Arrive);
+
+                TimeTableItem copy = new TimeTableItem(late);
+                Box.Call(copy, "ParsePlatformStop", "Lodelo,2,00:35,00:37");
+                Assert.Single(late.PlatformStops);
+                Assert.Equal(2, copy.PlatformStops.Count);
+            }
+            finally
+            {
+                Box.Close(main);
+            }
+        }
+
+        [Fact]
+        public void AnotherFreeSpawnTrackIsAnAlternativeToAnExcludedOne()
+        {
+            Main main = Box.NewGame();
+            Sim sim = Box.SimOf(main);
+            try
+            {
+                Track entry = sim.TrackByDescription("SPAWN_HAVERDAM_0");
+                MethodInfo alternativeExists = typeof(Sim).GetMethod("AlternativeExists", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(Track), typeof(List<Track>) }, null);
+                Assert.True((bool)alternativeExists.Invoke(sim, new object[] { entry, new List<Track> { entry } }));
             }
             finally
             {

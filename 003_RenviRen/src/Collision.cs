@@ -73,11 +73,11 @@ namespace RenviRen
 						{
 							if (other.CurrentDirection == Vehicles.Direction.Right)
 							{
-								back = track.Length;
+								front = 0;
 							}
 							else
 							{
-								front = 0;
+								back = track.Length;
 							}
 						}
 					}

@@ -1374,9 +1374,8 @@ namespace RenviRen.Simulation {
                 // a temporary list that keeps track of consists to be worn off
                 List<Consist> wornOffConsists = new List<Consist>();
                 foreach (Consist t in consistList) {
-                    // This subscribes again on every tick, so each consist accumulates one more
-                    // handler per tick and consist_onStopOrStart may be raised many times per
-                    // event.
+                    // Taken off before it is added, so each consist holds the handler once.
+                    t.onStopOrStart -= new ConsistStopStartChange(consist_onStopOrStart);
                     t.onStopOrStart += new ConsistStopStartChange(consist_onStopOrStart);
                     // Update returns true when the consist is finished; removal is deferred to the
                     // second loop because consistList cannot be changed while it is enumerated.
@@ -3386,9 +3385,7 @@ namespace RenviRen.Simulation {
         private void RunAltCheck(Track track, List<Track> exclude, ref int excludeCount, ref bool found) {
             foreach (Track t in tracks) {
                 if (t.Description.StartsWith("SPAWN") && NeighbourName(t.Description) == NeighbourName(track.Description) && t.Occupied == false) {
-                    // This tests the track passed in, not the candidate t, so one excluded request
-                    // counts every matching free spawn track.
-                    if (!exclude.Contains(track)) {
+                    if (!exclude.Contains(t)) {
                         found = true;
                         break;
                     } else {

@@ -225,9 +225,9 @@ namespace RenviRen.TimeTable
             this.headedTowards = toCopy.HeadedTowards;
             this.trainModel = toCopy.trainModel;
             this.simulation = toCopy.simulation;
-            // The stop list is shared by reference, not duplicated. Adding stops to the copy, for
-            // example through ParsePlatformStop, also adds them to the source run.
-            this.PlatformStops = toCopy.PlatformStops;
+            // The copy gets its own stop list holding the same stops, so stops added to either run
+            // stay with that run.
+            this.PlatformStops = new List<PlatformItem>(toCopy.PlatformStops);
         }
 
         /// <summary>
@@ -744,6 +744,15 @@ namespace RenviRen.TimeTable
                         DateTime tempArrival = DateTime.Parse(ArrivalString);
                         DateTime tempDeparture = DateTime.Parse(DepartureString);
 
+                        // A stop whose arrival time of day lies more than twelve hours before the
+                        // entry's is reached after midnight, so both its dates move to the next
+                        // day. A stop timed before a delayed entry stays on the entry date.
+                        if (tempArrival.TimeOfDay < this.entryPoint_time.TimeOfDay - TimeSpan.FromHours(12))
+                        {
+                            arrival = arrival.AddDays(1);
+                            departure = departure.AddDays(1);
+                        }
+
                         // The times are compared as times of day, so a stop that departs past
                         // midnight gets its departure date moved to the next day. For example,
                         // 23:58 arrival and 00:03 departure with entry on day D give arrival D
@@ -753,8 +762,7 @@ namespace RenviRen.TimeTable
                             departure = departure.AddDays(1);
                         }
 
-                        // Both times are moved onto the entry date. A stop whose arrival itself
-                        // falls after midnight, relative to entry, stays on the entry date.
+                        // Both times are moved onto the dates found above.
                         tempArrival = arrival.Date + tempArrival.TimeOfDay;
                         tempDeparture = departure.Date + tempDeparture.TimeOfDay;
 
